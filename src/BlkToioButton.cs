@@ -1,0 +1,43 @@
+using UnityEngine;
+using ObdeMex;
+
+namespace ProgrammingBlock
+{
+    /// <summary>
+    /// Reads the cube button into the target variable.
+    /// </summary>
+    public class BlkToioButton : BlkToioBase
+    {
+        protected override void Awake()
+        {
+            base.Awake();
+
+            imgIcon.sprite = ObdeMex.CommonSub.getResourceImage("IconToioButton");
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+        }
+
+        protected override void setControlsVisible()
+        {
+            setConrolsVisibleSub(true, false, false, false, false);
+        }
+
+        protected override BlkBase runLogicToio(RunMain runMain, RunCtrl ctrl)
+        {
+            int tgt = getTgt1Reg();
+
+            ENToioButtonStatus button = runMain.chkToioButton();
+            // An error status returns null, so no value is written.
+            if (button == ENToioButtonStatus.error) { return null; }
+            // btnOFF stores 1, and every other non-error status stores 0.
+            int rslt = (button == ENToioButtonStatus.btnOFF) ? 1 : 0;
+
+            runMain.setReg(tgt, new CLVar((long)rslt));
+
+            return ctrl.getRunNext();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ProgrammingBlock {
+
+    //-------------------------------------------------------------------------
+    /// <summary>
+    /// toIOブロックコマンド
+    /// </summary>
+    public class BlkUserCommand {
+    }
+}
