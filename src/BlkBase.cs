@@ -13,37 +13,6 @@ using ObdeMex;
 namespace ProgrammingBlock {
     //-------------------------------------------------
     /// <summary>
-    /// ブロックの形態
-    /// </summary>
-    //-------------------------------------------------
-    public enum ENBlkPanelType {
-        blks,
-        palet,
-        other
-    };
-
-    //-------------------------------------------------
-    /// <summary>
-    /// ブロックの実行状態
-    /// </summary>
-    //-------------------------------------------------
-    public enum ENBlkStatus {
-        normal,
-        running,
-        selected
-    }
-
-    /// <summary>
-    /// ブロックの実行状態設定ステータス
-    /// </summary>
-    public enum ENBlkStatusSetting {
-        running,
-        notRunning,
-        selStatus
-    }
-
-    //-------------------------------------------------
-    /// <summary>
     /// ブロックのベースクラス
     /// </summary>
     //-------------------------------------------------
@@ -954,7 +923,7 @@ namespace ProgrammingBlock {
         /// ブロックの場所とサイズを設定
         /// </summary>
         //---------------------------------------------------------
-        public void setMeshPosSize(Point pos, bool setSize, bool flgIfMultiple) {
+        public void setMeshPosSize(Point pos, bool setSize = true, bool flgIfMultiple = false) {
             setMeshPos(pos);
             setMeshSize(setSize, flgIfMultiple);
         }

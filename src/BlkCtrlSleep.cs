@@ -53,7 +53,7 @@ namespace ProgrammingBlock
         protected override BlkBase runLogic(RunMain runMain, RunCtrl ctrl)
         {
             // When run is no longer requested, the wait ends at once so stopping is not delayed.
-            if (runMain.getRequestedStatus() != ENRunEDInitStatus.run)
+            if (runMain.getRequestedStatus() != ENRequestedStatus.none)
             {
                 return ctrl.getRunNext();
             }

@@ -53,7 +53,7 @@ namespace ProgrammingBlock
                     statusBlkRegAsk = ENBlkRegAskStatus.asking;
                     // The dialog answers through callback_Input; until then this block keeps
                     // returning itself.
-                    DlgInput.dlgShow_CallbackByCanel(CommonSub.getResourceString("Str_BlkRegAsk_Msg", convRegIntToStr(regTarget)), inputStr, true, callback_Input);
+                    DlgInput.dlgShow_CallbackByCanel(CommonSub.getResourceString("Str_BlkRegAsk_Msg", convRegIntToStr(regTarget)), inputStr, true, callback_Input, null);
                     return this;
 
                 case ENBlkRegAskStatus.ok:

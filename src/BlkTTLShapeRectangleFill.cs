@@ -1,5 +1,4 @@
 using UnityEngine;
-using DrwCmnA = DrawCommonA;
 using ObdeMex;
 
 namespace ProgrammingBlock

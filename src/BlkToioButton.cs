@@ -32,8 +32,8 @@ namespace ProgrammingBlock
             ENToioButtonStatus button = runMain.chkToioButton();
             // An error status returns null, so no value is written.
             if (button == ENToioButtonStatus.error) { return null; }
-            // btnOFF stores 1, and every other non-error status stores 0.
-            int rslt = (button == ENToioButtonStatus.btnOFF) ? 1 : 0;
+            // 1 is stored while the cube's button is pressed (down), 0 while it is up.
+            int rslt = (button == ENToioButtonStatus.down) ? 1 : 0;
 
             runMain.setReg(tgt, new CLVar((long)rslt));
 

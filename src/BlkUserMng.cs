@@ -143,7 +143,7 @@ namespace ProgrammingBlock
             clearChanged();
         }
 
-        public void showInForm(bool forceRefresh)
+        public void showInForm(bool forceRefresh = false)
         {
             main.setCurBlkUserMng(this, forceRefresh);
         }

@@ -274,7 +274,7 @@ public class CanvMain : MonoBehaviour {
 			panelPalet.closePalet();
 		}
 		if (noPaletSelect == false) {
-			panelPalet.clearDispPalet();
+			panelPalet.clearDispPalet(false);
 		}
 		panelRun.clearDisp();
 		menuMain.openMenu(ENOnOffToggle.off);
@@ -646,8 +646,8 @@ public class CanvMain : MonoBehaviour {
 
 		listBlkUserMng.clearAll();
 		// Restores the configured register count before clearing the run state.
-		runMain.setNumRegCur(Settings.numRegRegu);
-		runMain.clearAll();
+		runMain.setNumRegCur(Settings.numRegRegu, false);
+		runMain.clearAll(true);
 		
 		listUndo.clearAll();
 		

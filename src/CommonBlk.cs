@@ -60,10 +60,9 @@ namespace ProgrammingBlock
 		}
 		public static void subMessageOC(string idOrMsg, Action callback = null)
 		{
-			// The callback runs whatever the result is, OK or Cancel alike.
 			subMessageDlgShow(idOrMsg,"" , ENMessageButton.OKCancel, (result) => 
 			{ 
-				callback?.Invoke(); 
+				if (result == ENDialogResult.ok) callback?.Invoke(); 
 			});
 		}
 		public static void subMessageYNC(string idOrMsg, Action<ENDialogResult> callback = null)

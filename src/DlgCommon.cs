@@ -90,7 +90,7 @@ namespace ProgrammingBlock
 				return;
 			}
 
-			if( CommonSub.getScreenOrientation() == ENScreenOrientation.Portrate){
+			if( CommonSub.getScreenOrientation() == ENScreenOrientation.portrait){
 				rcDlg.anchorMin =anchorMin_init;
 				rcDlg.anchorMax =anchorMax_init;
 			}

@@ -51,8 +51,8 @@ namespace ProgrammingBlock {
                     callBack?.Invoke();
                     closeDlg();
                     break;
-                case ENToioConnectStatus.notFindMat:
-                case ENToioConnectStatus.notConnect:
+                case ENToioConnectStatus.timeout:
+                case ENToioConnectStatus.disconnected:
                     // Both failure states show the same message and close without invoking the
                     // callback.
                     CommonBlk.subMessage("R1011_ToioCantConnect");

@@ -31,6 +31,9 @@ namespace ProgrammingBlock
         drop,
     }
 
+    /// <summary>
+    /// ブロックの形態
+    /// </summary>
     public enum ENBlkPanelType
     {
         blks,
@@ -38,6 +41,9 @@ namespace ProgrammingBlock
         other,
     }
 
+    /// <summary>
+    /// ブロックの実行状態
+    /// </summary>
     public enum ENBlkStatus
     {
         normal,
@@ -45,6 +51,9 @@ namespace ProgrammingBlock
         selected,
     }
 
+    /// <summary>
+    /// ブロックの実行状態設定ステータス
+    /// </summary>
     public enum ENBlkStatusSetting
     {
         running,

@@ -51,7 +51,7 @@ namespace ProgrammingBlock
             base.Add(mng);
         }
 
-        public BlkUserMng getMngByBlkUserID(string id, bool create, string title)
+        public BlkUserMng getMngByBlkUserID(string id, bool create = false, string title = "")
         {
             foreach (var mng in this)
             {

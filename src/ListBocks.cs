@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using ObdeMex;
-using RDWRMain;
+using static ProgrammingBlock.RDWRMain;
 
 namespace ProgrammingBlock {
 
@@ -223,8 +223,8 @@ namespace ProgrammingBlock {
                 // The block's local position is its top-left corner, so the box runs right by the
                 // scaled width and down by the scaled height.
                 var blkBoundX1 = pos.x;
-                var blkBoundX2 = pos.x + BlkBase.getBlkSizeScaled().x;
-                var blkBoundY1 = pos.y - BlkBase.getBlkSizeScaled().y;
+                var blkBoundX2 = pos.x + BlkBase.getBlkSizeScaled(false).x;
+                var blkBoundY1 = pos.y - BlkBase.getBlkSizeScaled(false).y;
                 var blkBoundY2 = pos.y;
                 // Overlap test, not containment: a block touching the selection rectangle on any
                 // edge is included.

@@ -22,7 +22,7 @@ namespace ProgrammingBlock
 
         public static PanelBlks createPanelBlks(BlkUserMng mng, CanvMain main)
         {
-            GameObject goPanelBlks_src = main.panelProgram;
+            GameObject goPanelBlks_src = main.panelProgram.gameObject;
             GameObject goNew = CommonUnity.createPrefab("PanelBlks", goPanelBlks_src.transform, null);
             RectTransform rtfNew = goNew.GetComponent<RectTransform>();
             PanelBlks panelBlksNew = goNew.GetComponent<PanelBlks>();

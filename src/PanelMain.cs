@@ -93,13 +93,13 @@ namespace ProgrammingBlock
 		public void eventResize()
 		{
 			if (Settings.userLevel == 1) { // 低学年
-				if (CommonSub.getScreenOrientation() == ENScreenOrientation.landscapeLeft) {
+				if (CommonSub.getScreenOrientation() == ENScreenOrientation.landscape) {
 					GridLayUtil.layoutItems(this, lay_nl, lay_Items); // パネルのレイアウト
 				} else {
 					GridLayUtil.layoutItems(this, lay_np, lay_Items); // パネルのレイアウト
 				}
 			} else { // 通常
-				if (CommonSub.getScreenOrientation() == ENScreenOrientation.landscapeLeft) {
+				if (CommonSub.getScreenOrientation() == ENScreenOrientation.landscape) {
 					GridLayUtil.layoutItems(this, lay_al, lay_Items); // パネルのレイアウト
 				} else {
 					GridLayUtil.layoutItems(this, lay_ap, lay_Items); // パネルのレイアウト

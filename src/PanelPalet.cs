@@ -132,7 +132,7 @@ namespace ProgrammingBlock
 			{
 				// Each column takes one block width plus a margin; a further scroll width is added
 				// on top of the one here, so the open width holds two scroll allowances.
-				return (BlkBase.getBlkSizeScaled().x + CPalet_Margin_X) * getColNum() + CPanelPaletScrollWidth;
+				return (BlkBase.getBlkSizeScaled(true).x + CPalet_Margin_X) * getColNum() + CPanelPaletScrollWidth;
 			}
 
 			float width;
@@ -170,7 +170,7 @@ namespace ProgrammingBlock
 				return width;
 			}
 
-			float blkWidthScaled = BlkBase.getBlkSizeScaled().x;
+			float blkWidthScaled = BlkBase.getBlkSizeScaled(true).x;
 			int colNum = Mathf.FloorToInt((getContentWidthMax() - CPanelPaletScrollWidth) / (blkWidthScaled + CPalet_Margin_X));
 			// Keeps at least one column, so on very narrow canvases or with very large blocks the
 			// palette can end up wider than its cap.
@@ -264,7 +264,7 @@ namespace ProgrammingBlock
 
 			// The label height follows the block scale so the labels stay in proportion to the
 			// blocks.
-			float height = goLabel.GetComponent<RectTransform>().rect.height * BlkBase.getBlkSizeScaledFactor().y;
+			float height = goLabel.GetComponent<RectTransform>().rect.height * BlkBase.getBlkSizeScaledFactor(true).y;
 			CommonUnity.setRTFHeight(goLabel.GetComponent<RectTransform>(), height);
 
 			return height;
@@ -285,7 +285,7 @@ namespace ProgrammingBlock
 			// 上記で作成した位置情報をもとに、ブロックを作成・配置
 
 			int colNum = getColNum();
-			Vector2 blkSize = BlkBase.getBlkSizeScaled();
+			Vector2 blkSize = BlkBase.getBlkSizeScaled(true);
 			List<string> list = BlkTypeUtil.getAllName(true, true, !Settings.flgUseToioBlocks);
 			ENBlockCategory prevCateg = ENBlockCategory.none;
 			int col = 0;
@@ -351,7 +351,7 @@ namespace ProgrammingBlock
 			// 上記で作成した位置情報をもとに、ブロックを作成・配置
 
 			int colNum = getColNum();
-			Vector2 blkSize = BlkBase.getBlkSizeScaled();
+			Vector2 blkSize = BlkBase.getBlkSizeScaled(true);
 			labelHeight = createPaletLabel(drawPos.y, BlockCategoryUtil.getIDInfo(ENBlockCategory.user));
 			drawPos.y -= labelHeight + CPalet_Margin_Y;
 			drawPos.x = CPalet_Margin_X_Edge;
@@ -373,7 +373,7 @@ namespace ProgrammingBlock
 					}
 				}
 			}
-			drawPos.y -= BlkBase.getBlkSizeScaled().y + CPalet_Margin_Y;
+			drawPos.y -= BlkBase.getBlkSizeScaled(true).y + CPalet_Margin_Y;
 
 			CommonUnity.setRTFHeight(goContent.GetComponent<RectTransform>(), -drawPos.y);
 		}

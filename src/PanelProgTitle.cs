@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static ObdeMex.CommonSub;
-using static QuavedexLogger.Logger;
 using static ObdeMex.CommonUnity;
 using static ProgrammingBlock.CommonBlk;
 
@@ -200,7 +199,7 @@ namespace ProgrammingBlock
             ENBlkUserMngType mngType = mng.getMngType();
             // The boot program keeps its fixed title and memo and cannot be closed or deleted, so
             // these controls are disabled for it.
-            bool notDefault = (mngType != ENBlkUserMngType.bootProgram);
+            bool notDefault = (mngType != ENBlkUserMngType.main);
             setCompEnable(inpBlkUserMemo, notDefault);
             setCompEnable(btnCloseBlkUser, notDefault);
             setCompEnable(btnDelBlkUser, notDefault);
@@ -226,7 +225,7 @@ namespace ProgrammingBlock
         /// </summary>
         public void enableBtnUndo()
         {
-            UndoList ul = main.listUndo;
+            CLListUndo ul = main.listUndo;
             setCompEnable(btnUndo, ul.chkCanUndo());
             setCompEnable(btnRedo, ul.chkCanRedo());
         }
@@ -329,7 +328,7 @@ namespace ProgrammingBlock
             BlkUserMng mng = main.getCurBlkUserMng();
             // Guard repeated from showBlkUserInfo in case the click arrives while the button is
             // still enabled for the boot program.
-            if (mng.getMngType() == ENBlkUserMngType.bootProgram)
+            if (mng.getMngType() == ENBlkUserMngType.main)
             {
                 return;
             }

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using ObdeMex;
-using static QuavedexLogger.Logger;
 
 namespace ProgrammingBlock
 {

@@ -7,8 +7,7 @@ using ObdeMex;
 using System;
 using static ObdeMex.CommonUnity;
 using static ObdeMex.CommonSub;
-using static CommonBlk;
-using static ProgrammingBlock.ProgRun;
+using static ProgrammingBlock.CommonBlk;
 using System.Drawing;
 
 namespace ProgrammingBlock

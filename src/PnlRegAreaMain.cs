@@ -4,8 +4,7 @@ using System.Drawing;
 using UnityEngine;
 using UnityEngine.UI;
 using ObdeMex;
-using static CommonBlk;
-using static ProgrammingBlock.ProgRun;
+using static ProgrammingBlock.CommonBlk;
 using static ObdeMex.CommonUnity;
 
 namespace ProgrammingBlock

@@ -59,7 +59,7 @@ namespace ProgrammingBlock
 			var rtf = this.GetComponent<RectTransform>();
 
 			/* 画面の向きに合わせて横幅を設定 */
-			if(CommonSub.getScreenOrientation() == ENScreenOrientation.Portrait){
+			if(CommonSub.getScreenOrientation() == ENScreenOrientation.portrait){
 				rtf.setRTFAnchors(0.1f, null, 0.9f, null);
 			}
 			else{

@@ -1529,7 +1529,7 @@ namespace ProgrammingBlock
 
             // Running from a block other than main asks first. A yes answer switches to main, and
             // resuming from pause never asks.
-            if (main.getCurBlkUserMng().getMngType() != ENMngUserBlkType.mainUser && getRunningStatus() != ENRunningStatus.pause)
+            if (main.getCurBlkUserMng().getMngType() != ENBlkUserMngType.main && getRunningStatus() != ENRunningStatus.pause)
             {
                 CommonBlk.subMessageYNC("R3001_RunBlkUserMain", eventBtnRun_ClickCallback);
                 return;

@@ -862,7 +862,7 @@ namespace ProgrammingBlock
         /// <param name="angle"></param>
         /// <param name="angleType"></param>
         /// <param name="flgWait">（ダミー）toio動作を待つかどうか</param>
-        public bool moveToioMattAngle(long angle, ENToioMattMoveAngleType angleType, bool flgWait)
+        public bool moveToioMattAngle(long angle, ENToioMattMoveAngleType angleType, bool flgWait = false)
         {
             Point pos = toioPosAngle.getPosReal();
 

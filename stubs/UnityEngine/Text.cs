@@ -1,0 +1,50 @@
+// Stand-in for the Unity engine (text and mesh data types used by UI): written from the callers in src/ and Unity's documented behaviour, not Unity's code.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TextAnchor { UpperLeft = 0, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public partial struct UIVertex
+    {
+        public Vector3 position;
+        public Vector3 normal;
+        public Vector4 tangent;
+        public Color32 color;
+        public Vector4 uv0, uv1, uv2, uv3;
+        public static UIVertex simpleVert = new UIVertex
+        {
+            position = Vector3.zero, normal = new Vector3(0, 0, -1), tangent = new Vector4(1, 0, 0, -1),
+            color = new Color32(255, 255, 255, 255)
+        };
+    }
+
+    public partial struct UICharInfo
+    {
+        public Vector2 cursorPos;
+        public float charWidth;
+    }
+
+    /// <summary>Layout result of a Text; UI's Text fills it (the setters are stand-in only).</summary>
+    public partial class TextGenerator
+    {
+        public IList<UICharInfo> characters { get; set; } = new List<UICharInfo>();
+        public Rect rectExtents { get; set; }
+        public int characterCount => characters.Count;
+    }
+}
+
+namespace UnityEngine.Android
+{
+    public partial struct Permission
+    {
+        public const string FineLocation = "android.permission.ACCESS_FINE_LOCATION";
+        public static bool HasUserAuthorizedPermission(string permission) => true;
+        public static void RequestUserPermission(string permission) { }
+    }
+}
+
+// Imported by src/ but nothing in them is used: each only has to exist.
+namespace UnityEngine.Audio { internal static partial class NamespacePlaceholder { } }
+namespace UnityEngine.SceneManagement { internal static partial class NamespacePlaceholder { } }
+namespace TMPro { internal static partial class NamespacePlaceholder { } }
