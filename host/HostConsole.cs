@@ -24,7 +24,8 @@ namespace ProgrammingBlockHost
 
 		public const string Help = "commands: click NAME [HOLDSECONDS] | drag NAME X Y [HOLDSECONDS] | drag NAME TONAME [HOLDSECONDS] | "
 			+ "key KEYCODE[+KEYCODE...] | type NAME TEXT | select NAME INDEX | wait SECONDS | show [NAME] | quit; "
-			+ "NAME is an object name or the tail of its path (a/b/c), #N picks the N-th match";
+			+ "NAME is an object name or the tail of its path (a/b/c), #N picks the N-th match; "
+			+ "click and drag also take X,Y (screen pixels from the bottom left) for NAME";
 
 		public static string Execute(string line)
 		{
@@ -67,15 +68,14 @@ namespace ProgrammingBlockHost
 			{
 			case "click":
 				Need(a, 2);
-				Press(Find(a[1]), null, a.Length > 2 ? Num(a[2]) : 0f);
+				Press(a[1], null, a.Length > 2 ? Num(a[2]) : 0f);
 				break;
 			case "drag":
 				Need(a, 3);
-				GameObject from = Find(a[1]);
 				if (a.Length >= 4 && float.TryParse(a[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float x))
-					Press(from, new Vector2(x, Num(a[3])), a.Length > 4 ? Num(a[4]) : 0f);
+					Press(a[1], new Vector2(x, Num(a[3])), a.Length > 4 ? Num(a[4]) : 0f);
 				else
-					Press(from, Center(Find(a[2])), a.Length > 3 ? Num(a[3]) : 0f);
+					Press(a[1], At(a[2], out _), a.Length > 3 ? Num(a[3]) : 0f);
 				break;
 			case "key":
 				Need(a, 2);
@@ -83,7 +83,7 @@ namespace ProgrammingBlockHost
 				break;
 			case "type":
 				Need(a, 2);
-				TypeText(Find(a[1]), Regex.Match(line, @"^\S+\s+\S+\s?(.*)$").Groups[1].Value);
+				TypeText(a[1], Regex.Match(line, @"^\S+\s+\S+\s?(.*)$").Groups[1].Value);
 				break;
 			case "select":
 				Need(a, 3);
@@ -100,7 +100,6 @@ namespace ProgrammingBlockHost
 				Show(a.Length > 1 ? new List<GameObject> { Find(a[1]) } : Roots());
 				break;
 			case "quit":
-			case "exit":
 				quitTyped = true;
 				break;
 			case "help":
@@ -131,7 +130,6 @@ namespace ProgrammingBlockHost
 				Exception e = EngineLoop.Exceptions[exceptionsSeen];
 				Print("exception: " + e.GetType().Name + ": " + e.Message);
 			}
-			if (exceptionsSeen > EngineLoop.Exceptions.Count) exceptionsSeen = EngineLoop.Exceptions.Count;
 		}
 
 		internal static void Reset()
@@ -184,9 +182,21 @@ namespace ProgrammingBlockHost
 
 		// ---- input
 
-		static void Press(GameObject go, Vector2? to, float hold)
+		/// <summary>The screen point of "X,Y" or the centre of the object NAME.</summary>
+		static Vector2 At(string spec, out GameObject go)
 		{
-			Vector2 p = Center(go);
+			go = null;
+			string[] xy = spec.Split(',');
+			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+				&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+				return new Vector2(x, y);
+			go = Find(spec);
+			return Center(go);
+		}
+
+		static void Press(string spec, Vector2? to, float hold)
+		{
+			Vector2 p = At(spec, out GameObject go);
 			NoteHit(go, p);
 			Input.SetMousePosition(p);
 			Frames(1);
@@ -215,7 +225,7 @@ namespace ProgrammingBlockHost
 			EventSystem.current.RaycastAll(data, hits);
 			if (hits.Count == 0) { Print("note: nothing to hit at " + Fmt(p.x) + "," + Fmt(p.y)); return; }
 			GameObject top = hits[0].gameObject;
-			if (!top.transform.IsChildOf(go.transform)) Print("note: pointer lands on " + Path(top));
+			if (go == null || !top.transform.IsChildOf(go.transform)) Print("note: pointer lands on " + Path(top));
 		}
 
 		static readonly Dictionary<KeyCode, string> typed = new Dictionary<KeyCode, string>
@@ -251,10 +261,10 @@ namespace ProgrammingBlockHost
 			Frames(1 + SettleFrames);
 		}
 
-		static void TypeText(GameObject go, string text)
+		static void TypeText(string spec, string text)
 		{
-			Press(go, null, 0);
-			InputField inp = go.GetComponent<InputField>();
+			Press(spec, null, 0);
+			InputField inp = Find(spec).GetComponent<InputField>();
 			if (inp != null)
 			{
 				inp.text = text;

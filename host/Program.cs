@@ -23,7 +23,8 @@ namespace ProgrammingBlockHost
 			}
 			try { SceneBuilder.Build(); }
 			catch (Exception e) { Console.WriteLine("exception: " + e); }
-			Write(HostConsole.RunFrames(10));
+			// A second of frames, so that the first typed click comes long after start as it would with a person.
+			Write(HostConsole.RunFrames(60));
 
 			if (Console.IsInputRedirected)
 			{

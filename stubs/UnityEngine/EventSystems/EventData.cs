@@ -13,7 +13,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
-		public bool IsDestroyed() { return this == null; }
 	}
 
 	public class BaseEventData
@@ -69,8 +68,6 @@ namespace UnityEngine.EventSystems
 		public int sortingOrder;
 		public Vector2 screenPosition;
 		public bool isValid { get { return gameObject != null; } }
-		public void Clear() { this = default(RaycastResult); }
-		public override string ToString() { return "RaycastResult(" + (gameObject != null ? gameObject.name : "null") + ")"; }
 	}
 
 	public enum EventTriggerType

@@ -48,11 +48,6 @@ namespace UnityEngine.EventSystems
 			Graphic.RaycastGraphics(eventData.position, raycastResults);
 		}
 
-		public bool IsPointerOverGameObject()
-		{
-			return m_Pointer != null && m_Pointer.pointerEnter != null;
-		}
-
 		static RaycastResult FirstHit(List<RaycastResult> hits)
 		{
 			return hits.Count > 0 ? hits[0] : default(RaycastResult);

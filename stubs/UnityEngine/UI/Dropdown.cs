@@ -18,7 +18,6 @@ namespace UnityEngine.UI
 			[SerializeField] Sprite m_Image;
 			public OptionData() { }
 			public OptionData(string text) { m_Text = text; }
-			public OptionData(Sprite image) { m_Image = image; }
 			public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
 			public string text { get { return m_Text; } set { m_Text = value; } }
 			public Sprite image { get { return m_Image; } set { m_Image = value; } }
@@ -76,11 +75,6 @@ namespace UnityEngine.UI
 		public void AddOptions(List<string> options)
 		{
 			foreach (string s in options) this.options.Add(new OptionData(s));
-			RefreshShownValue();
-		}
-		public void AddOptions(List<OptionData> options)
-		{
-			this.options.AddRange(options);
 			RefreshShownValue();
 		}
 		public void ClearOptions()

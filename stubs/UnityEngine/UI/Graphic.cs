@@ -59,10 +59,8 @@ namespace UnityEngine.UI
 		public virtual Color color { get { return m_Color; } set { if (m_Color == value) return; m_Color = value; SetVerticesDirty(); } }
 		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
-		public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
-		public virtual void SetLayoutDirty() { }
+		public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
 		public virtual void SetMaterialDirty() { }
 		public virtual void SetVerticesDirty()
 		{
@@ -212,10 +210,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public abstract partial class MaskableGraphic : Graphic
-	{
-		public bool maskable = true;
-	}
+	public abstract partial class MaskableGraphic : Graphic { }
 
 	public partial class Image : MaskableGraphic
 	{
@@ -223,18 +218,12 @@ namespace UnityEngine.UI
 		public Sprite sprite { get { return m_Sprite; } set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); } }
 	}
 
+	/// <summary>Clips raycasts to its rect (see Graphic.Raycast); no rendering to clip.</summary>
 	[RequireComponent(typeof(RectTransform))]
-	public partial class Mask : UIBehaviour
-	{
-		public bool showMaskGraphic = true;
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
-	}
+	public partial class Mask : UIBehaviour { }
 
 	[RequireComponent(typeof(RectTransform))]
-	public partial class RectMask2D : UIBehaviour
-	{
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
-	}
+	public partial class RectMask2D : UIBehaviour { }
 
 	[RequireComponent(typeof(Canvas))]
 	public partial class GraphicRaycaster : BaseRaycaster { }

@@ -36,7 +36,6 @@ namespace UnityEngine.UI
 		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 		public bool isFocused { get { return m_Focused; } }
-		public int caretPosition { get { return m_Caret; } set { m_Caret = Mathf.Clamp(value, 0, m_Text.Length); } }
 
 		public string text { get { return m_Text; } set { SetText(value, true); } }
 		public void SetTextWithoutNotify(string input) { SetText(input, false); }

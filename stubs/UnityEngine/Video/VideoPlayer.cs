@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Video): written from the callers in src/, not Unity's code.
 // No decoding and no output: the player keeps its state, and while playing its frame advances with the
-// virtual time (Time.realtimeSinceStartup) at the clip's frame rate; at the end it stops (unless looping).
+// virtual time (Time.realtimeSinceStartup) at the clip's frame rate; at the end it stops.
 using System;
 
 namespace UnityEngine.Video
@@ -20,9 +20,7 @@ namespace UnityEngine.Video
 		bool m_Playing, m_Paused;
 		double m_StartFrame, m_StartTime;
 		readonly float[] m_Volume = { 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f };
-		readonly bool[] m_Mute = new bool[8];
 
-		public bool isLooping { get; set; }
 		public VideoClip clip { get { return m_Clip; } set { Stop(); m_Clip = value; } }
 		public string url { get { return m_Url; } set { Stop(); m_Url = value; } }
 
@@ -40,7 +38,6 @@ namespace UnityEngine.Video
 			double pos = m_StartFrame + (Now - m_StartTime) * frameRate;
 			if (frameCount == 0) return 0;
 			if (pos < frameCount) return pos;
-			if (isLooping) return pos % frameCount;
 			m_Playing = false;
 			m_StartFrame = frameCount - 1;
 			return m_StartFrame;
@@ -48,7 +45,6 @@ namespace UnityEngine.Video
 
 		public bool isPlaying { get { Position(); return m_Playing && !m_Paused; } }
 		public bool isPaused { get { Position(); return m_Playing && m_Paused; } }
-		public bool isPrepared { get { return HasMedia; } }
 
 		public long frame
 		{
@@ -96,7 +92,5 @@ namespace UnityEngine.Video
 
 		public void SetDirectAudioVolume(ushort trackIndex, float volume) { if (trackIndex < m_Volume.Length) m_Volume[trackIndex] = Mathf.Clamp01(volume); }
 		public float GetDirectAudioVolume(ushort trackIndex) { return trackIndex < m_Volume.Length ? m_Volume[trackIndex] : 0f; }
-		public void SetDirectAudioMute(ushort trackIndex, bool mute) { if (trackIndex < m_Mute.Length) m_Mute[trackIndex] = mute; }
-		public bool GetDirectAudioMute(ushort trackIndex) { return trackIndex < m_Mute.Length && m_Mute[trackIndex]; }
 	}
 }

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using ProgrammingBlockHost;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ProgrammingBlock.Tests
+{
+	/// <summary>The scene the host builds, started afresh with its own data folder, driven by typed lines.</summary>
+	public static class Scene
+	{
+		/// <summary>Builds the scene in a new empty data folder (or the given one, to start again on kept settings and files).</summary>
+		public static string start(string dataPath = null)
+		{
+			dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "pbtest-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dataPath);
+			Environment.SetEnvironmentVariable("PB_DATA_PATH", dataPath);
+			SceneBuilder.Build();
+			HostConsole.RunFrames(60);
+			return dataPath;
+		}
+
+		/// <summary>Runs the typed lines and returns all they printed.</summary>
+		public static string run(params string[] lines)
+		{
+			string s = "";
+			foreach (string l in lines) s += HostConsole.Execute(l);
+			return s;
+		}
+
+		public static T comp<T>(string name) where T : Component { return HostConsole.Find(name).GetComponent<T>(); }
+	}
+}
