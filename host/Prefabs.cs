@@ -76,6 +76,7 @@ namespace ProgrammingBlockHost
 			ScrollRect s = scroll("PanelBlks", null, 0, 0, 100, 100, 100, typeof(PanelBlks));
 			stretch(R(s), 0, 0, 1, 1);
 			s.GetComponent<Image>().color = new Color(0.97f, 0.97f, 0.97f, 1f);
+			foreach (Image i in s.GetComponentsInChildren<Image>(true)) i.raycastTarget = false;
 			foreach (Type ty in new[] { typeof(PanelBlksMesh), typeof(PanelBlksTarget) })
 			{
 				string n = char.ToLowerInvariant(ty.Name[0]) + ty.Name.Substring(1);
