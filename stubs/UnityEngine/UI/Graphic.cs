@@ -184,6 +184,8 @@ namespace UnityEngine.UI
 		internal static void RaycastGraphics(Vector2 sp, List<RaycastResult> results)
 		{
 			var hits = new List<(Graphic g, int order, List<int> path, Canvas canvas)>();
+			// As the screen-space raycaster: a point off the display hits nothing.
+			if (sp.x < 0 || sp.y < 0 || sp.x > Screen.width || sp.y > Screen.height) return;
 			foreach (Graphic g in s_Enabled.ToArray())
 			{
 				if (g == null || !g.IsActive() || !g.raycastTarget || g.rectTransform == null) continue;
