@@ -206,6 +206,13 @@ namespace ProgrammingBlockHost
 			if (to.HasValue)
 			{
 				const int steps = 10;
+				// A hand starts a drag with a small move just past the 10 px threshold, where begin-drag takes its point.
+				float dist = Vector2.Distance(p, to.Value);
+				if (dist > 12)
+				{
+					Input.SetMousePosition(Vector2.Lerp(p, to.Value, 12 / dist));
+					Frames(1);
+				}
 				for (int i = 1; i <= steps; i++)
 				{
 					Input.SetMousePosition(Vector2.Lerp(p, to.Value, i / (float)steps));
@@ -254,6 +261,7 @@ namespace ProgrammingBlockHost
 		{
 			KeyCode[] keys = spec.Split('+').Select(ParseKey).ToArray();
 			bool ctrl = keys.Any(k => k == KeyCode.LeftControl || k == KeyCode.RightControl);
+			Frames(1); // as a click moves first: a key right after a click is not within the keypad's 0.1 s repeat guard
 			foreach (KeyCode k in keys) Input.SetKey(k, true);
 			if (!ctrl) Input.AddInputString(string.Concat(keys.Select(CharOf)));
 			Frames(1);
