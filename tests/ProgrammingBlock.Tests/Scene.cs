@@ -17,6 +17,8 @@ namespace ProgrammingBlock.Tests
 			dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "pbtest-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dataPath);
 			Environment.SetEnvironmentVariable("PB_DATA_PATH", dataPath);
+			// Settings are static: a new start begins from their defaults, as a new process would.
+			typeof(Settings).TypeInitializer.Invoke(null, null);
 			SceneBuilder.Build();
 			HostConsole.RunFrames(60);
 			return dataPath;
