@@ -174,8 +174,13 @@ namespace UnityEngine
 
     public static partial class GUIUtility
     {
-        /// <summary>In-memory clipboard.</summary>
-        public static string systemCopyBuffer { get; set; } = "";
+        /// <summary>The clipboard, kept in Application.persistentDataPath/Clipboard.txt: like the system's it outlives the program, and it can be read and set from outside.</summary>
+        public static string systemCopyBuffer
+        {
+            get => File.Exists(ClipFile) ? File.ReadAllText(ClipFile, Encoding.UTF8) : "";
+            set => File.WriteAllText(ClipFile, value ?? "", new UTF8Encoding(false));
+        }
+        static string ClipFile => Path.Combine(Application.persistentDataPath, "Clipboard.txt");
     }
 
     public static partial class Debug
