@@ -78,9 +78,10 @@ namespace ProgrammingBlock.Tests
 
 			Scene.run("drag BlkRegPlus 741 553");
 			Scene.comp<RunMain>("pnlCommandArea").setRunningStatus(ENRunningStatus.running);
+			Scene.run("click btnMenuOpen");
 			foreach (string item in new[] { "btnMnuNew", "btnMnuClose" })
 			{
-				Scene.run("click btnMenuOpen", "click " + item);
+				Scene.run("click " + item);
 				Assert.StartsWith("[T2002]", message());
 				Scene.run("click " + Msg + "btnOK");
 			}
