@@ -200,6 +200,7 @@ namespace ProgrammingBlock
             // The boot program keeps its fixed title and memo and cannot be closed or deleted, so
             // these controls are disabled for it.
             bool notDefault = (mngType != ENBlkUserMngType.main);
+            setCompEnable(inpBlkUserTitle, notDefault);
             setCompEnable(inpBlkUserMemo, notDefault);
             setCompEnable(btnCloseBlkUser, notDefault);
             setCompEnable(btnDelBlkUser, notDefault);
