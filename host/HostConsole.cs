@@ -267,6 +267,7 @@ namespace ProgrammingBlockHost
 			InputField inp = Find(spec).GetComponent<InputField>();
 			if (inp != null)
 			{
+				if (!inp.IsInteractable()) throw new Exception(spec + " is disabled");
 				inp.text = text;
 				inp.onEndEdit.Invoke(inp.text);
 				Frames(SettleFrames);
