@@ -1,12 +1,16 @@
 using System.Drawing;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
 namespace ProgrammingBlock.Tests
 {
 	/// <summary>Running programs: run controls, and the control, register, turtle and sound blocks.</summary>
-	public class RunTests
+	public class RunTests : System.IDisposable
 	{
+		/// <summary>Puts back the static settings these tests change, for the tests that come after.</summary>
+		public void Dispose() { Settings.userLevel = 1; Settings.runWait = 5f; Settings.flgRegCmtUseDefault = false; }
+
 		static CanvMain main => Scene.comp<CanvMain>("CanvMain");
 
 		/// <summary>A fresh scene at the advanced level, switched through the option menu as a user does.</summary>
@@ -37,7 +41,8 @@ namespace ProgrammingBlock.Tests
 		/// <summary>The first quoted text printed for the object.</summary>
 		static string text(string name) => Regex.Match(Scene.run("show " + name), "\"([^\"]*)\"").Groups[1].Value;
 
-		static int vertices(string name) => int.Parse(Regex.Match(Scene.run("show " + name), @"vertices=(\d+)").Groups[1].Value);
+		/// <summary>The vertices drawn under the object.</summary>
+		static int vertices(string name) => Regex.Matches(Scene.run("show " + name), @"vertices=(\d+)").Sum(m => int.Parse(m.Groups[1].Value));
 
 		/// <summary>Drags a palette block to a grid cell by typed input (the host moves in ten steps and the drop lands where the grab began one step later, so the end point is set to make up for it).</summary>
 		static void drag(string name, int col, int row)
@@ -70,7 +75,7 @@ namespace ProgrammingBlock.Tests
 			Assert.Contains("sprite=ImgBlockRunning", Scene.run("show PanelBlks"));
 			Assert.Equal("1", text("BlkCtrlLoop/pnlRunStatus"));
 			Scene.run("wait 4");
-			Assert.Equal(16, vertices("CanvDrawPart0"));
+			Assert.Equal(16, vertices("canvDraw"));
 			Assert.Equal("sprite=btnRun", Regex.Match(Scene.run("show btnRun"), "sprite=\\w+").Value);
 			Assert.Equal("0", text("txtTTLInfoX"));
 			Assert.Equal("0", text("txtTTLInfoAngle"));
@@ -136,6 +141,261 @@ namespace ProgrammingBlock.Tests
 			Scene.run("click DlgMessage/pnlDialog/btnOK");
 			Assert.Equal("0", reg(0));
 			Assert.Equal("sprite=btnRun", Regex.Match(Scene.run("show btnRun"), "sprite=\\w+").Value);
+		}
+
+		static string sprite(string name) => Regex.Match(Scene.run("show " + name), @"sprite=(\w+)").Groups[1].Value;
+
+		/// <summary>Three blocks that each add 1 to R0, in a row.</summary>
+		static BlkBase[] threePlus() => new[] { 0, 1, 2 }.Select(c => put("BlkRegPlus", c, 0, v2: "1", reg1: 0)).ToArray();
+
+		[Fact]
+		public void pauseHoldsTheRunOnAMarkedBlockAndRunResumes()
+		{
+			startAdvanced();
+			put("BlkCtrlLoop", 0, 0, "1000");
+			put("BlkRegPlus", 1, 0, v2: "1", reg1: 0);
+			Scene.run("click btnRun", "wait 1", "click btnRunPause", "wait 0.5");
+			Assert.Equal("btnRunPaused", sprite("btnRunPause"));
+			Assert.Contains("ImgBlockRunning", Scene.run("show PanelBlks"));
+			string held = reg(0);
+			Scene.run("wait 1");
+			Assert.Equal(held, reg(0));
+			Scene.run("click btnRun", "wait 1");
+			Assert.True(int.Parse(reg(0)) > int.Parse(held));
+		}
+
+		[Fact]
+		public void stopEndsTheRunAndHidesTheArrowKeyboard()
+		{
+			startAdvanced();
+			put("BlkCtrlLoop", 0, 0, "1000");
+			put("BlkCtrlArrow", 1, 0);
+			Scene.run("click btnRun", "wait 0.5");
+			Assert.Contains("pnlArrowKeyboard [1620,0,300,300]", Scene.run("show pnlArrowKeyboard"));
+			Scene.run("click btnRunStop", "wait 0.5");
+			Assert.Equal("btnRun", sprite("btnRun"));
+			Assert.Contains("pnlArrowKeyboard [-", Scene.run("show pnlArrowKeyboard"));
+			Assert.DoesNotContain("ImgBlockRunning", Scene.run("show PanelBlks"));
+		}
+
+		[Fact]
+		public void stepInAdvancesOneBlockPerPress()
+		{
+			startAdvanced();
+			BlkBase[] b = threePlus();
+			for (int press = 1; press <= 3; press++)
+			{
+				Scene.run("click btnRunStepin", "wait 0.5");
+				Assert.Equal((press - 1).ToString(), reg(0));
+				Assert.Equal("ImgBlockRunning", b[press - 1].imgBlkBaseBack.sprite.name);
+			}
+			Scene.run("click btnRunStepin", "wait 0.5");
+			Assert.Equal("3", reg(0));
+			Assert.Equal("btnRun", sprite("btnRun"));
+		}
+
+		[Fact]
+		public void breakpointPausesThereAndRunGoesOn()
+		{
+			startAdvanced();
+			BlkBase[] b = threePlus();
+			b[1].setFlgBreakPoint();
+			Scene.run("click btnRun", "wait 1");
+			Assert.Equal("1", reg(0));
+			Assert.Equal("btnRunPaused", sprite("btnRunPause"));
+			Scene.run("click btnRun", "wait 1");
+			Assert.Equal("3", reg(0));
+		}
+
+		[Fact]
+		public void speedSliderAndFastestSetTheTimePerBlock()
+		{
+			startAdvanced();
+			put("BlkCtrlLoop", 0, 0, "500");
+			put("BlkRegPlus", 1, 0, v2: "1", reg1: 0);
+			runFastest("wait 0.2");
+			Assert.Equal("500", reg(0));
+			Scene.run("click tglRunSpeedFastest", "click 395,640", "click btnRun", "wait 0.5", "click btnRunStop");   // slider at its left end: 0.05 s a block
+			Assert.InRange(int.Parse(reg(0)), 2, 10);
+			Scene.run("click 660,640", "click btnRun", "wait 1");        // right end: 2 s a block
+			Assert.Equal("0", reg(0));
+		}
+
+		/// <summary>A user block "sub" made through the title panel; blocks put next go into its grid.</summary>
+		static BlkUserMng newUserBlock()
+		{
+			Scene.run("click btnNewBlkUser", "type DlgInput/pnlDialog/inpText sub", "click DlgInput/pnlDialog/btnOK");
+			return main.getCurBlkUserMng();
+		}
+
+		[Fact]
+		public void runningFromAUserBlocksPanelAsksFirst()
+		{
+			startAdvanced();
+			newUserBlock();
+			put("BlkTTLMove", 0, 0);
+			Scene.run("click btnRun");
+			Assert.Contains("[R3001]", text("DlgMessage/pnlDialog/scrMessage"));
+			Scene.run("click DlgMessage/pnlDialog/btnCancel", "wait 1");
+			Assert.Equal("0", text("txtTTLInfoY"));
+			Scene.run("click btnRun", "click DlgMessage/pnlDialog/btnNO", "wait 1");
+			Assert.Equal("50", text("txtTTLInfoY"));
+			Scene.run("click btnRun", "click DlgMessage/pnlDialog/btnYES", "wait 1");
+			Assert.Contains("input=\"Main\"", Scene.run("show inpBlkUserTitle"));
+			Assert.Equal("0", text("txtTTLInfoY"));
+		}
+
+		[Fact]
+		public void stepOverRunsAUserBlockInOnePressAndReturnKeepsItsRegister()
+		{
+			startAdvanced();
+			BlkUserMng sub = newUserBlock();
+			put("BlkRegPlus", 0, 0, v2: "1", reg1: 0);
+			put("BlkRegSet", 1, 0, "5", tgt1: 2);
+			put("BlkRegReturn", 2, 0);
+			Scene.run("click btnCloseBlkUser");
+			main.getCurPanelBlks().listBlocksMain.newBlkAndShow("BlkUser", new Point(0, 0), sub);
+			BlkBase after = put("BlkRegPlus", 1, 0, v2: "1", tgt1: 1, reg1: 1);
+			Scene.run("click btnRunStepover", "wait 0.5");
+			Assert.Equal("0", reg(0));
+			Scene.run("click btnRunStepover", "wait 3");
+			Assert.Equal(new[] { "1", "0", "0" }, new[] { reg(0), reg(1), reg(2) });
+			Assert.Equal("ImgBlockRunning", after.imgBlkBaseBack.sprite.name);
+			Scene.run("click btnRunStepover", "wait 0.5");
+			Assert.Equal("1", reg(1));
+		}
+
+		[Fact]
+		public void arrowAndKeyBlocksGoRightWhileHeld()
+		{
+			startAdvanced();
+			put("BlkCtrlLoop", 0, 0, "1000000000");
+			put("BlkCtrlArrow", 1, 0, sel: "left");
+			put("BlkRegSet", 2, 0, "1");
+			put("BlkCtrlKey", 1, 1, sel: "B");
+			put("BlkRegSet", 2, 1, "1", tgt1: 1);
+			runFastest("wait 0.1");
+			Assert.Equal(0, main.runMain.getReg(0).ToLong() + main.runMain.getReg(1).ToLong());   // the panel is not drawn at the fastest speed
+			Scene.run("click btnArrowLeft 0.2", "key B", "click btnRunStop", "wait 0.2");
+			Assert.Equal(new[] { "1", "1" }, new[] { reg(0), reg(1) });
+		}
+
+		[Fact]
+		public void sleepWaitsItsMilliseconds()
+		{
+			startAdvanced();
+			put("BlkCtrlSleep", 0, 0, "1500");
+			put("BlkRegSet", 1, 0, "1");
+			runFastest("wait 1.2");
+			Assert.Equal("0", reg(0));
+			Scene.run("wait 0.5");
+			Assert.Equal("1", reg(0));
+		}
+
+		[Fact]
+		public void askStoresTheReplyAndAnEmptyReplyOrCancelEndsTheRun()
+		{
+			startAdvanced();
+			put("BlkRegAsk", 0, 0);
+			put("BlkRegAsk", 1, 0, tgt1: 1);
+			put("BlkRegSet", 2, 0, "1", tgt1: 2);
+			Scene.run("click btnRun", "wait 0.5", "type DlgInput/pnlDialog/inpText 42", "click DlgInput/pnlDialog/btnOK", "wait 0.5");
+			Assert.Equal("42", reg(0));
+			Scene.run("type DlgInput/pnlDialog/inpText", "click DlgInput/pnlDialog/btnOK", "wait 0.5");
+			Assert.Contains("btnOK [", Scene.run("show DlgInput"));                 // an empty reply is not taken
+			Scene.run("click DlgInput/pnlDialog/btnCancel", "wait 0.5");
+			Assert.Equal(new[] { "0", "btnRun" }, new[] { reg(2), sprite("btnRun") });
+			Scene.run("click btnRun", "wait 0.5", "click DlgInput/pnlDialog/btnCancel", "wait 0.5");
+			Assert.Equal(new[] { "0", "btnRun" }, new[] { reg(0), sprite("btnRun") });
+		}
+
+		[Fact]
+		public void turtleBlocksDrawShapesAndTurnTheMarker()
+		{
+			startAdvanced();
+			put("BlkTTLWidth", 0, 0, "3");
+			put("BlkTTLColor", 1, 0, sel: "Red");
+			put("BlkTTLPos", 2, 0, "50", "40", sel: "No");
+			put("BlkTTLAngle", 3, 0, "90");
+			put("BlkTTLGetPos", 4, 0, tgt1: 0, tgt2: 1);
+			put("BlkTTLShapeRectangle", 5, 0, "40", "20");
+			put("BlkTTLShapeRectangleFill", 6, 0, "40", "20");
+			put("BlkTTLShapeEllipse", 7, 0, "30", "30");
+			put("BlkTTLShapeEllipseFill", 8, 0, "30", "30");
+			put("BlkCtrlSleep", 9, 0, "2000");
+			put("BlkTTLErase", 10, 0);
+			Settings.runWait = 1f;
+			Scene.run("click btnRun", "wait 1.5");
+			Assert.Equal(new[] { "50", "40", "50", "40", "90" }, new[] { reg(0), reg(1), text("txtTTLInfoX"), text("txtTTLInfoY"), text("txtTTLInfoAngle") });
+			Assert.Equal(16 + 4 + 120 + 61, vertices("canvDraw"));
+			UnityEngine.Color32 c = Scene.comp<CanvDrawPartGraphic>("CanvDrawPart0").DrawnVertices[0].color;
+			Assert.Equal((255, 0, 0), (c.r, c.g, c.b));
+			Assert.Equal(270f, Scene.comp<UnityEngine.RectTransform>("imgTTL").localEulerAngles.z, 1);
+			Scene.run("wait 2");
+			Assert.Equal(0, vertices("canvDraw"));
+		}
+
+		[Fact]
+		public void drawingAreaControlsZoomScrollAndMesh()
+		{
+			startAdvanced();
+			put("BlkTTLMove", 0, 0);
+			runFastest();
+			string ttl() => Regex.Match(Scene.run("show imgTTL"), @"\[.*\]").Value;
+			string start = ttl();
+			Scene.run("click pnlDrawArea", "wait 0.5", "click btnDrawCtrlExpand");
+			Assert.Equal("[862,913,40,40]", ttl());
+			Scene.run("click btnDrawCtrlScrollUp 0.5");
+			Assert.NotEqual("[862,913,40,40]", ttl());
+			Scene.run("click btnDrawCtrlScrollCenter");
+			Assert.Equal("[862,913,40,40]", ttl());
+			Scene.run("click btnDrawCtrlScaleReset");
+			Assert.Equal(start, ttl());
+			Scene.run("click btnDrawCtrlMesh");
+			Assert.Equal(64, vertices("canvDrawMesh"));
+			Scene.run("click btnDrawCtrlMeshDown");
+			Assert.Matches("canvDrawMesh(.|\\n)*canvDraw ", Scene.run("show pnlDrawAreaMain"));
+			Scene.run("click btnDrawCtrlMeshUp");
+			Assert.Matches("canvDraw (.|\\n)*canvDrawMesh", Scene.run("show pnlDrawAreaMain"));
+		}
+
+		[Fact]
+		public void soundBlocksPlayTheNotesClipAndPitchAndSilenceStops()
+		{
+			startAdvanced();
+			put("BlkSoundVolume", 0, 0, "80");
+			put("BlkSoundPlay", 1, 0, sel: "72");
+			put("BlkCtrlSleep", 2, 0, "500");
+			put("BlkSoundPlay", 3, 0, sel: "128");
+			put("BlkCtrlSleep", 4, 0, "500");
+			runFastest("wait 0.2");
+			Assert.Contains("audio=81 pitch=0.595 vol=0.8 playing", Scene.run("show pnlCommandArea"));
+			Scene.run("wait 0.5");
+			Assert.DoesNotContain("playing", Scene.run("show pnlCommandArea"));
+		}
+
+		[Fact]
+		public void textBlocksAreHiddenAndRefusedByRun()
+		{
+			startAdvanced();
+			Assert.DoesNotContain("BlkTxt", Scene.run("show panelPalet"));
+			put("BlkTxtOut", 0, 0);
+			put("BlkRegSet", 1, 0, "1");
+			Scene.run("click btnRun", "wait 0.5");
+			Assert.Contains("[R1025]", text("DlgMessage/pnlDialog/scrMessage"));
+			Assert.Equal("0", reg(0));
+		}
+
+		[Fact]
+		public void registerCommentsShowWhenEnabled()
+		{
+			startAdvanced();
+			Assert.Contains("no active object", Scene.run("show pnlRegItem0/inpComment"));
+			Scene.run("click btnMenuOpen", "click btnMnuOption", "click tglRegCmtUseDefault", "click DlgOption/pnlDialog/btnOK",
+				"click btnMenuOpen", "click btnMnuNew", "type pnlRegItem0/inpComment count");
+			put("BlkRegSet", 0, 0, "8");
+			runFastest();
+			Assert.Equal(new[] { "8", "count" }, new[] { reg(0), text("pnlRegItem0/inpComment") });
 		}
 	}
 }
