@@ -2069,6 +2069,12 @@ namespace ProgrammingBlock {
                     retVal = comReg;
                 }
             }
+            if (flgControlVisibleTgt2) {
+                int comReg = getTgt2Reg();
+                if (comReg > retVal) {
+                    retVal = comReg;
+                }
+            }
             // Register sources are counted only when visible and set to register mode.
             if (flgControlVisibleFrom1 && blkDispData.fromSel1 == ENSelVarReg.Reg) {
                 int comReg = cmbFromReg1.value;

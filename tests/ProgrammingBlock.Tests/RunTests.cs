@@ -397,5 +397,16 @@ namespace ProgrammingBlock.Tests
 			runFastest();
 			Assert.Equal(new[] { "8", "count" }, new[] { reg(0), text("pnlRegItem0/inpComment") });
 		}
+
+		[Fact]
+		public void fewerRegistersAreRefusedWhileGetPosWritesYToAHigherOne()
+		{
+			startAdvanced();
+			main.runMain.setNumRegCur(20, true);
+			put("BlkTTLGetPos", 0, 0, tgt1: 0, tgt2: 15);
+			main.runMain.setNumRegCur(10, false);      // as the option dialog does
+			Assert.Contains("R15", Scene.run("show pnlRegArea"));
+			main.runMain.setNumRegCur(10, true);
+		}
 	}
 }
