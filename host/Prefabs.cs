@@ -132,11 +132,10 @@ namespace ProgrammingBlockHost
 			GameObject go = dlgRel("DlgMessage", typeof(DlgMessage), 0.1f, 0.3f, 0.9f, 0.7f, out Transform p);
 			stretch(R(lbl("txtTitle", p, "", 0, 0, 10, 10, 28)), 0.03f, 0.84f, 0.97f, 0.98f);
 			scrText("scrMessage", "txtMessage", p, 0.03f, 0.25f, 0.97f, 0.83f);
-			stretch(R(lbl("txtDetailTitle", p, "Details", 0, 0, 10, 10, 22)), 0.03f, 0.47f, 0.97f, 0.55f);
+			stretch(R(lbl("txtDetailTitle", p, "RES:Prefab_txtDetailTitle", 0, 0, 10, 10, 22)), 0.03f, 0.47f, 0.97f, 0.55f);
 			scrText("scrDetail", "txtDetail", p, 0.03f, 0.22f, 0.97f, 0.46f);
-			foreach ((string n, string c, float x) in new[] { ("btnYES", "Yes", -300f), ("btnNO", "No", 0f), ("btnOK", "OK", -150f),
-				("btnCancel", "Cancel", 150f), ("btnCopy", "Copy", 300f) })
-				pin(R(btn(n, p, 0, 0, 200, 50, c)), 0.5f, 0.11f, x);
+			foreach ((string n, float x) in new[] { ("btnYES", -300f), ("btnNO", 0f), ("btnOK", -150f), ("btnCancel", 150f), ("btnCopy", 300f) })
+				pin(R(btn(n, p, 0, 0, 200, 50, "RES:Prefab_" + n)), 0.5f, 0.11f, x);
 			return go;
 		}
 
@@ -174,8 +173,8 @@ namespace ProgrammingBlockHost
 			lbl("txtFileName", item.transform, "", 0, 0, 0, 0);
 			inset(R(item.transform.GetChild(0)), 10, 10, 0, 0);
 			foreach ((string n, string c, float y, string m) in new[] {
-				("btnFileRename", "Rename", 130f, nameof(DlgFileList.eventBtnFileRename_Click)),
-				("btnFileDelete", "Delete", 210f, nameof(DlgFileList.eventBtnFileDelete_Click)),
+				("btnFileRename", "RES:Prefab_btnFileRename", 130f, nameof(DlgFileList.eventBtnFileRename_Click)),
+				("btnFileDelete", "RES:Prefab_btnFileDelete", 210f, nameof(DlgFileList.eventBtnFileDelete_Click)),
 				("btnClipboard", "Clipboard", 290f, nameof(DlgFileList.eventBtnClipboard_Click)) })
 				btn(n, p, 800, y, 180, 60, c).onClick.AddPersistentListener(d, m);
 			okCancel(p, 1000, 700);
@@ -190,50 +189,50 @@ namespace ProgrammingBlockHost
 			btn("btnShowHelp", p, 940, 5, 50, 45, "?").onClick.AddPersistentListener(d, nameof(DlgOption.eventBtnShowHelp_PointerClick));
 			string[] sizes = { "XS", "S", "M", "L", "XL" };
 			float y = 60;
-			Transform row(string caption)
+			Transform row(string name)
 			{
-				lbl("lbl" + caption.Replace(" ", ""), p, caption, 20, y, 300, 40);
-				Transform r = node("grp" + caption.Replace(" ", ""), p, 330, y, 650, 40).transform;
+				lbl("lbl" + name, p, "RES:Prefab_lbl" + name, 20, y, 300, 40);
+				Transform r = node("grp" + name, p, 330, y, 650, 40).transform;
 				y += 55;
 				return r;
 			}
-			Transform g = row("Grid columns x rows");
+			Transform g = row("MeshNum");
 			drp("drpMeshNumX", g, 0, 0, 140, 40, false, true);
 			lbl("lblMeshNumBy", g, "x", 150, 0, 30, 40, 24, TextAnchor.MiddleCenter);
 			drp("drpMeshNumY", g, 190, 0, 140, 40, false, true);
 			foreach (string k in new[] { "MeshSize", "PaletBlkSize" })
 			{
-				g = row(k == "MeshSize" ? "Grid cell size" : "Palette block size");
+				g = row(k);
 				ToggleGroup tg = g.gameObject.AddComponent<ToggleGroup>();
 				for (int i = 0; i < sizes.Length; i++) tgl("tgl" + k + sizes[i], g, i * 125, 0, 115, 40, sizes[i], tg);
 			}
-			g = row("User level");
+			g = row("UserLevel");
 			ToggleGroup lv = g.gameObject.AddComponent<ToggleGroup>();
-			tgl("tglUserLevelNovice", g, 0, 0, 240, 40, "Novice", lv).onValueChanged
+			tgl("tglUserLevelNovice", g, 0, 0, 240, 40, "RES:Prefab_tglUserLevelNovice", lv).onValueChanged
 				.AddPersistentListener(d, nameof(DlgOption.eventTglUserLevelNovice_ValueChanged));
-			tgl("tglUserLevelAdvanced", g, 250, 0, 240, 40, "Advanced", lv);
-			g = row("toio blocks");
+			tgl("tglUserLevelAdvanced", g, 250, 0, 240, 40, "RES:Prefab_tglUserLevelAdvanced", lv);
+			g = row("UseToioBlocks");
 			Transform toio = node("pnlUseToioBlocks", g, 0, 0, 650, 40, typeof(Image)).transform;
 			toio.GetComponent<Image>().color = new Color(1, 1, 1, 0);
-			tgl("tglUseToioBlocks", toio, 0, 0, 490, 40, "Use toio blocks").onValueChanged
+			tgl("tglUseToioBlocks", toio, 0, 0, 490, 40, "RES:Prefab_tglUseToioBlocks").onValueChanged
 				.AddPersistentListener(d, nameof(DlgOption.eventTglUseToioBlocks_ValueChange));
-			g = row("Registers");
+			g = row("NumReg");
 			ToggleGroup rg = g.gameObject.AddComponent<ToggleGroup>();
 			tgl("tglNumRegDef", g, 0, 0, 240, 40, "10", rg);
 			tgl("tglNumRegMax", g, 250, 0, 240, 40, "20", rg);
-			g = row("Register comments");
-			tgl("tglRegCmtUseDefault", g, 0, 0, 490, 40, "Show by default");
-			g = row("Palette");
-			tgl("tglPaletHide", g, 0, 0, 490, 40, "Hide when not in use");
-			g = row("Language");
+			g = row("RegCmtUseDefault");
+			tgl("tglRegCmtUseDefault", g, 0, 0, 490, 40, "RES:Prefab_tglRegCmtUseDefault");
+			g = row("PaletHide");
+			tgl("tglPaletHide", g, 0, 0, 490, 40, "RES:Prefab_tglPaletHide");
+			g = row("Lang");
 			ToggleGroup lg = g.gameObject.AddComponent<ToggleGroup>();
-			tgl("tglLangSystem", g, 0, 0, 200, 40, "System", lg);
-			tgl("tglLangOverride", g, 210, 0, 200, 40, "Choose", lg).onValueChanged
+			tgl("tglLangSystem", g, 0, 0, 200, 40, "RES:Prefab_tglLangSystem", lg);
+			tgl("tglLangOverride", g, 210, 0, 200, 40, "RES:Prefab_tglLangOverride", lg).onValueChanged
 				.AddPersistentListener(d, nameof(DlgOption.eventTglLangOverride_ValueChange));
 			Dropdown lang = drp("drpLangOverride", g, 420, 0, 220, 40);
 			foreach (string o in new[] { "English", "日本語" }) lang.options.Add(new Dropdown.OptionData(o));
 			lang.captionText.text = "English";
-			btn("btnShowDefault", p, 20, 640, 220, 60, "Defaults");
+			btn("btnShowDefault", p, 20, 640, 220, 60, "RES:Prefab_btnShowDefault");
 			okCancel(p, 1000, 720);
 			return go;
 		}
@@ -245,7 +244,7 @@ namespace ProgrammingBlockHost
 			Dropdown m = drp("drpPlayMattSelect", p, 0, 0, 500, 50, false, true);
 			pin(R(m), 0.03f, 0.82f, null);
 			m.onValueChanged.AddPersistentListener(go.GetComponent<DlgToio>(), nameof(DlgToio.eventDrpPlayMattSelect_ValueChanged));
-			pin(R(tgl("tglToioMattSafe", p, 0, 0, 500, 50, "Keep the cube inside the mat")), 0.03f, 0.68f, null);
+			pin(R(tgl("tglToioMattSafe", p, 0, 0, 500, 50, "RES:Prefab_tglToioMattSafe")), 0.03f, 0.68f, null);
 			GameObject disp = rel("pnlPlayMattDisp", p, 0.5f, 0.2f, 0.97f, 0.88f, typeof(Image));
 			R(disp).pivot = new Vector2(0.5f, 0.5f);
 			disp.GetComponent<Image>().color = new Color(0.95f, 0.95f, 0.95f, 1f);
@@ -255,8 +254,8 @@ namespace ProgrammingBlockHost
 			Image axis = fill("imgPlayMattAxis", disp.transform, typeof(Image)).GetComponent<Image>();
 			axis.color = new Color(0, 0, 0, 0.2f);
 			axis.raycastTarget = false;
-			pin(R(btn("btnOK", p, 0, 0, 200, 50, "OK")), 0.5f, 0.09f, -150);
-			pin(R(btn("btnCancel", p, 0, 0, 200, 50, "Cancel")), 0.5f, 0.09f, 150);
+			pin(R(btn("btnOK", p, 0, 0, 200, 50, "RES:Prefab_btnOK")), 0.5f, 0.09f, -150);
+			pin(R(btn("btnCancel", p, 0, 0, 200, 50, "RES:Prefab_btnCancel")), 0.5f, 0.09f, 150);
 			return go;
 		}
 
@@ -264,10 +263,10 @@ namespace ProgrammingBlockHost
 		{
 			GameObject go = dlgRel("DlgToioConnect", typeof(DlgToioConnect), 0.3f, 0.35f, 0.7f, 0.65f, out Transform p, false);
 			stretch(R(lbl("txtMsg", p, "", 0, 0, 10, 10, 24, TextAnchor.MiddleCenter)), 0.05f, 0.4f, 0.95f, 0.95f);
-			Button ok = btn("btnOK", p, 0, 0, 200, 50, "OK");
+			Button ok = btn("btnOK", p, 0, 0, 200, 50, "RES:Prefab_btnOK");
 			pin(R(ok), 0.5f, 0.17f, 0);
 			ok.gameObject.SetActive(false);
-			pin(R(btn("btnCancel", p, 0, 0, 200, 50, "Cancel")), 0.5f, 0.17f, 0);
+			pin(R(btn("btnCancel", p, 0, 0, 200, 50, "RES:Prefab_btnCancel")), 0.5f, 0.17f, 0);
 			return go;
 		}
 
@@ -286,10 +285,10 @@ namespace ProgrammingBlockHost
 			bar.color = new Color(0.2f, 0.5f, 1f, 1f);
 			string[,] bs = { { "btnRewind", "|<", nameof(DlgVideo.eventBtnRewind_Click) }, { "btnBackward", "<<", nameof(DlgVideo.eventBtnBackward_Click) },
 				{ "btnPlay", ">", nameof(DlgVideo.eventBtnPlay_Click) }, { "btnPause", "||", nameof(DlgVideo.eventBtnPause_Click) },
-				{ "btnForward", ">>", nameof(DlgVideo.eventBtnForward_Click) }, { "btnMute", "Sound", nameof(DlgVideo.eventBtnMute) } };
+				{ "btnForward", ">>", nameof(DlgVideo.eventBtnForward_Click) }, { "btnMute", "RES:Prefab_btnMute", nameof(DlgVideo.eventBtnMute) } };
 			for (int i = 0; i < bs.GetLength(0); i++)
 				btn(bs[i, 0], p, 20 + i * 120, 600, 110, 60, bs[i, 1]).onClick.AddPersistentListener(d, bs[i, 2]);
-			btn("btnExit", p, 780, 600, 200, 60, "Close").onClick.AddPersistentListener(d, nameof(DlgVideo.eventBtnExit_Click));
+			btn("btnExit", p, 780, 600, 200, 60, "RES:Prefab_btnExit").onClick.AddPersistentListener(d, nameof(DlgVideo.eventBtnExit_Click));
 			okCancel(p, 1000, 720).gameObject.SetActive(false);
 			p.Find("btnOK").gameObject.SetActive(false);
 			return go;
@@ -302,9 +301,9 @@ namespace ProgrammingBlockHost
 			lbl("txtTitle", p, "RES:Str_ProgramTitleLocal", 20, 10, 960, 50, 28);
 			lbl("txtProgramVersion", p, "Version", 20, 70, 960, 40);
 			lbl("txtProgramURL", p, "RES:Str_ProgramBaseURL", 20, 115, 620, 44);
-			btn("btnURLCopy", p, 660, 115, 150, 44, "Copy").onClick.AddPersistentListener(d, nameof(DlgAbout.eventBtnURLCopy_Click));
-			btn("btnURLOpen", p, 830, 115, 150, 44, "Open").onClick.AddPersistentListener(d, nameof(DlgAbout.eventBtnURLOpen_Click));
-			string[,] bs = { { "btnShowContract", "Readme", nameof(DlgAbout.eventBtnShowContract_Click) },
+			btn("btnURLCopy", p, 660, 115, 150, 44, "RES:Prefab_btnCopy").onClick.AddPersistentListener(d, nameof(DlgAbout.eventBtnURLCopy_Click));
+			btn("btnURLOpen", p, 830, 115, 150, 44, "RES:Prefab_btnURLOpen").onClick.AddPersistentListener(d, nameof(DlgAbout.eventBtnURLOpen_Click));
+			string[,] bs = { { "btnShowContract", "RES:Prefab_btnShowContract", nameof(DlgAbout.eventBtnShowContract_Click) },
 				{ "btnShowNotoFont", "Noto font", nameof(DlgAbout.eventBtnShowNotoFont_Click) },
 				{ "btnShowWebGLInput", "WebGLInput", nameof(DlgAbout.eventBtnShowWebGLInput_Click) },
 				{ "btnShowToioSDK", "toio SDK", nameof(DlgAbout.eventBtnShowToioSDK_Click) } };
@@ -350,8 +349,8 @@ namespace ProgrammingBlockHost
 		/// <summary>btnOK and btnCancel at the bottom right of a fixed-size pnlDialog; returns btnCancel.</summary>
 		static Button okCancel(Transform p, float w, float h)
 		{
-			btn("btnOK", p, w - 440, h - 80, 200, 60, "OK");
-			return btn("btnCancel", p, w - 220, h - 80, 200, 60, "Cancel");
+			btn("btnOK", p, w - 440, h - 80, 200, 60, "RES:Prefab_btnOK");
+			return btn("btnCancel", p, w - 220, h - 80, 200, 60, "RES:Prefab_btnCancel");
 		}
 
 		// ---- widgets ----
