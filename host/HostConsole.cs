@@ -332,6 +332,10 @@ namespace ProgrammingBlockHost
 					d = "audio=" + (au.clip != null ? au.clip.name : "-") + " pitch=" + au.pitch.ToString("0.###", CultureInfo.InvariantCulture)
 						+ " vol=" + au.volume.ToString("0.###", CultureInfo.InvariantCulture) + (au.isPlaying ? " playing" : "");
 					break;
+				case UnityEngine.Video.VideoPlayer vp:
+					d = "video=" + (vp.clip != null ? vp.clip.name : vp.url ?? "-") + " frame=" + vp.frame + "/" + vp.frameCount + " vol=" + vp.GetDirectAudioVolume(0)
+						+ (vp.isPlaying ? " playing" : vp.isPaused ? " paused" : "");
+					break;
 				}
 				if (c is Selectable s && !s.interactable) d = (d == null ? "" : d + " ") + "disabled";
 				if (c is Graphic g && DrawsOwnMesh(g.GetType())) d = (d == null ? "" : d + " ") + "vertices=" + g.DrawnVertices.Count;
