@@ -276,10 +276,10 @@ namespace ProgrammingBlock
                 {
                     RunCtrl ctrl = listRunCtrl.getLastRunCtrl();
                     var waitTime = 0f;
-                    // Waits are only added between blocks, when the current control is at init,
-                    // and never in the middle of a block.
+                    // Waits are added once the current block is started (marked as running) and
+                    // before it runs, and while a block waits to finish.
                     if (ctrl != null &&
-                        ctrl.getRunningStepInBlk() == ENRunningStepInBlk.init)
+                        ctrl.getRunningStepInBlk() == ENRunningStepInBlk.started)
                     {
                         if (chkWaitToFinishRunning() == true)
                         {
@@ -549,7 +549,7 @@ namespace ProgrammingBlock
 
         }
         /// <summary>
-        /// A block is treated as still finishing only when it is at init and its next block is
+        /// A block is treated as still finishing only when it is started and its next block is
         /// itself. Any other case lets execution move on.
         /// </summary>
         private bool chkWaitToFinishRunning()
@@ -563,7 +563,7 @@ namespace ProgrammingBlock
 
             //　自動動作中で、まだブロック開始中なら、
             // 次の動作の開始処理と同時しないように！
-            if (ctrl.getRunningStepInBlk() != ENRunningStepInBlk.init)
+            if (ctrl.getRunningStepInBlk() != ENRunningStepInBlk.started)
             {
                 return false;
             }
