@@ -124,7 +124,8 @@ namespace UnityEngine
 
     public static partial class Application
     {
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        /// <summary>Env PB_PLATFORM (a RuntimePlatform name, e.g. OSXPlayer) if set, else LinuxPlayer.</summary>
+        public static RuntimePlatform platform => Enum.TryParse(Environment.GetEnvironmentVariable("PB_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.LinuxPlayer;
         public static string version => "1.0.0";
         public static string productName => "ProgrammingBlock";
         public static SystemLanguage systemLanguage
