@@ -128,34 +128,30 @@ namespace ProgrammingBlock.Tests
 		public void undoAndRedoEachEditWithTheButtonsEnabledOnlyWhenUsable()
 		{
 			Scene.start();
-			try
+			Scene.run("click btnMenuOpen", "click btnMnuOption", "click DlgMessage/pnlDialog/btnOK");
+			// Advanced level: the grid starts at 372,450, cells of 90.
+			Assert.Contains("btnUndo [372,450,77,150] sprite=btnUndo disabled", Scene.run("show pnlBlkUserUndo"));
+			Scene.run("drag " + P + "BlkRegPlus 509 403", "click " + G + "BlkRegPlus", "click " + G + "BlkRegPlus",
+				"select CanvMain/BlkRegPlus/cmbTgt1 2", "click 1500,100", "wait 0.3");
+			Scene.run("drag " + G + "BlkRegPlus 689 313");
+			Scene.run("click btnMenuOpen", "click btnMnuBlkCopy", "click btnMenuOpen", "click btnMnuBlkPaste");
+			Scene.run("click btnTrashCan", "click DlgMessage/pnlDialog/btnOK");
+			// After: place, edit, move, paste, delete.
+			string[] states = { "", "BlkRegPlus@1,0:0", "BlkRegPlus@1,0:2", "BlkRegPlus@3,1:2", "BlkRegPlus@3,1:2 BlkRegPlus@3,2:2", "BlkRegPlus@3,1:2" };
+			for (int i = states.Length - 2; i >= 0; i--)
 			{
-				Scene.run("click btnMenuOpen", "click btnMnuOption", "click DlgMessage/pnlDialog/btnOK");
-				// Advanced level: the grid starts at 372,450, cells of 90.
-				Assert.Contains("btnUndo [372,450,77,150] sprite=btnUndo disabled", Scene.run("show pnlBlkUserUndo"));
-				Scene.run("drag " + P + "BlkRegPlus 509 403", "click " + G + "BlkRegPlus", "click " + G + "BlkRegPlus",
-					"select CanvMain/BlkRegPlus/cmbTgt1 2", "click 1500,100", "wait 0.3");
-				Scene.run("drag " + G + "BlkRegPlus 689 313");
-				Scene.run("click btnMenuOpen", "click btnMnuBlkCopy", "click btnMenuOpen", "click btnMnuBlkPaste");
-				Scene.run("click btnTrashCan", "click DlgMessage/pnlDialog/btnOK");
-				// After: place, edit, move, paste, delete.
-				string[] states = { "", "BlkRegPlus@1,0:0", "BlkRegPlus@1,0:2", "BlkRegPlus@3,1:2", "BlkRegPlus@3,1:2 BlkRegPlus@3,2:2", "BlkRegPlus@3,1:2" };
-				for (int i = states.Length - 2; i >= 0; i--)
-				{
-					Scene.run("click btnUndo");
-					Assert.Equal(states[i], withTargets());
-				}
-				string buttons = Scene.run("show pnlBlkUserUndo");
-				Assert.Contains("sprite=btnUndo disabled", buttons);
-				Assert.DoesNotContain("sprite=btnRedo disabled", buttons);
-				for (int i = 1; i < states.Length; i++)
-				{
-					Scene.run("click btnRedo");
-					Assert.Equal(states[i], withTargets());
-				}
-				Assert.Contains("sprite=btnRedo disabled", Scene.run("show pnlBlkUserUndo"));
+				Scene.run("click btnUndo");
+				Assert.Equal(states[i], withTargets());
 			}
-			finally { Settings.userLevel = Settings.CUserLevel_Novice; }
+			string buttons = Scene.run("show pnlBlkUserUndo");
+			Assert.Contains("sprite=btnUndo disabled", buttons);
+			Assert.DoesNotContain("sprite=btnRedo disabled", buttons);
+			for (int i = 1; i < states.Length; i++)
+			{
+				Scene.run("click btnRedo");
+				Assert.Equal(states[i], withTargets());
+			}
+			Assert.Contains("sprite=btnRedo disabled", Scene.run("show pnlBlkUserUndo"));
 		}
 
 		static string withTargets()

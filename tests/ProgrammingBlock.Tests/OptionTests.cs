@@ -11,20 +11,10 @@ using Xunit;
 namespace ProgrammingBlock.Tests
 {
 	/// <summary>Options, user level, language, help mode, tooltips, help URL, video and About, typed as a person would.</summary>
-	public class OptionTests : IDisposable
+	public class OptionTests
 	{
-		/// <summary>The settings' initial values (what a new process of the host starts with).</summary>
-		static readonly (FieldInfo f, object v)[] initial = typeof(Settings).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-			.Where(f => !f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsValueType || f.FieldType == typeof(string))).Select(f => (f, f.GetValue(null))).ToArray();
-
-		static void resetSettings() { foreach ((FieldInfo f, object v) in initial) f.SetValue(null, v); }
-
 		/// <summary>A restart of the host: the settings' initial values, then the scene reads PlayerPrefs.</summary>
-		static string restart(string dataPath = null)
-		{
-			resetSettings();
-			return Scene.start(dataPath);
-		}
+		static string restart(string dataPath = null) { return Scene.start(dataPath); }
 
 		/// <summary>Starts afresh and switches to the advanced level through S1001, as the Option menu asks at novice level.</summary>
 		static string startAdvanced()
@@ -33,8 +23,6 @@ namespace ProgrammingBlock.Tests
 			Scene.run("click btnMenuOpen", "click btnMnuOption", "click DlgMessage/pnlDialog/btnOK");
 			return dir;
 		}
-
-		public void Dispose() { resetSettings(); }
 
 		[Fact]
 		public void optionMenuAtNoviceAsksToSwitchToAdvancedFirst()

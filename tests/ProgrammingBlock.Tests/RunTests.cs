@@ -6,17 +6,13 @@ using Xunit;
 namespace ProgrammingBlock.Tests
 {
 	/// <summary>Running programs: run controls, and the control, register, turtle and sound blocks.</summary>
-	public class RunTests : System.IDisposable
+	public class RunTests
 	{
-		/// <summary>Puts back the static settings these tests change, for the tests that come after.</summary>
-		public void Dispose() { Settings.userLevel = 1; Settings.runWait = 5f; Settings.flgRegCmtUseDefault = false; }
-
 		static CanvMain main => Scene.comp<CanvMain>("CanvMain");
 
 		/// <summary>A fresh scene at the advanced level, switched through the option menu as a user does.</summary>
 		static void startAdvanced()
 		{
-			Settings.userLevel = 1; Settings.runWait = 5f;   // static settings outlive the last test's scene
 			Scene.start();
 			Scene.run("click btnMenuOpen", "click btnMnuOption", "click DlgMessage/pnlDialog/btnOK");
 		}
@@ -44,13 +40,10 @@ namespace ProgrammingBlock.Tests
 		/// <summary>The vertices drawn under the object.</summary>
 		static int vertices(string name) => Regex.Matches(Scene.run("show " + name), @"vertices=(\d+)").Sum(m => int.Parse(m.Groups[1].Value));
 
-		/// <summary>Drags a palette block to a grid cell by typed input (the host moves in ten steps and the drop lands where the grab began one step later, so the end point is set to make up for it).</summary>
+		/// <summary>Drags a palette block to a grid cell by typed input.</summary>
 		static void drag(string name, int col, int row)
 		{
-			var r = Regex.Match(Scene.run("show panelPalet/Viewport/Content/" + name), @"\[(-?\d+),(-?\d+),(\d+),(\d+)\]");
-			float sx = int.Parse(r.Groups[1].Value) + int.Parse(r.Groups[3].Value) / 2f, sy = int.Parse(r.Groups[2].Value) + int.Parse(r.Groups[4].Value) / 2f;
-			float dx = 419 + 90 * col, dy = 403 - 90 * row;
-			Scene.run($"drag panelPalet/Viewport/Content/{name} {(int)((10 * dx - sx) / 9)} {(int)((10 * dy - sy) / 9)}");
+			Scene.run($"drag panelPalet/Viewport/Content/{name} {419 + 90 * col} {403 - 90 * row}");
 		}
 
 		/// <summary>Double-clicks the grid cell's block into large edit mode and types the value into its first number field.</summary>

@@ -17,19 +17,11 @@ namespace ProgrammingBlock.Tests
 		/// <summary>The toio option is offered on macOS (and tablets, WebGL), so the host runs as a macOS player here.</summary>
 		public ToioTests() { Environment.SetEnvironmentVariable("PB_PLATFORM", "OSXPlayer"); }
 
-		public void Dispose()
-		{
-			Environment.SetEnvironmentVariable("PB_PLATFORM", null);
-			resetSettings();
-		}
-
-		/// <summary>The settings are static: back to their defaults, so that they come from the data folder only and no other test sees them.</summary>
-		static void resetSettings() { (Settings.userLevel, Settings.flgUseToioBlocks, Settings.curToioMattID, Settings.flgToioMattSafe) = (1, false, -1, false); }
+		public void Dispose() { Environment.SetEnvironmentVariable("PB_PLATFORM", null); }
 
 		/// <summary>A fresh scene, switched to the advanced level and toio blocks turned on in the options, as a user does.</summary>
 		static string startToio(string dataPath = null)
 		{
-			resetSettings();
 			dataPath = Scene.start(dataPath);
 			Scene.run("click btnMenuOpen", "click btnMnuOption", "click DlgMessage/pnlDialog/btnOK",
 				"click btnMenuOpen", "click btnMnuOption", "click tglUseToioBlocks");
@@ -113,7 +105,6 @@ namespace ProgrammingBlock.Tests
 			Assert.Equal("152", text("txtAxisValueRight"));
 			Assert.Equal("-108", text("txtAxisValueBottom"));
 			Scene.run("click DlgToio/pnlDialog/btnOK");
-			resetSettings();
 			Scene.start(data);
 			Scene.run("click btnMenuOpen", "click btnMnuToioOption");
 			Assert.Contains("value=1:", Scene.run("show drpPlayMattSelect"));

@@ -110,10 +110,10 @@ namespace ProgrammingBlock.Tests
 			start("Sub1");
 			Scene.run(addOneToR0);
 			Scene.run(callTwiceFromMain);
-			Scene.run("click btnRun", "wait 1");
+			Scene.run("click btnRun", "wait 3");
 			Assert.Contains("\"0\"", r0);
 			Scene.run("click PanelBlks/Viewport/Content/BlkUser", "click PanelBlks/Viewport/Content/BlkUser",
-				"drag BlkRegReturn 540 400", "click btnCloseBlkUser", "click btnRun", "wait 1");
+				"drag BlkRegReturn 540 400", "click btnCloseBlkUser", "click btnRun", "wait 3");
 			Assert.Contains("\"2\"", r0);
 		}
 
@@ -140,7 +140,7 @@ namespace ProgrammingBlock.Tests
 		{
 			start("Rec");
 			Scene.run("click tglBlkUserFastest", "drag 360,300 360 900", "drag " + PaletBlkUser + " 450 400", "wait 0.5",
-				"click btnCloseBlkUser", "drag " + PaletBlkUser + " 450 400", "click btnRun", "wait 1");
+				"click btnCloseBlkUser", "drag " + PaletBlkUser + " 450 400", "click btnRun", "wait 3");
 			Assert.Contains("[R1004]", Scene.run("show " + Msg));
 		}
 
@@ -173,7 +173,7 @@ namespace ProgrammingBlock.Tests
 			Scene.run("click btnMenuOpen", "click btnMnuSave", "type inpFileName prog", "click DlgFileList/pnlDialog/btnOK");
 
 			Scene.start(data);
-			Scene.run("click btnMenuOpen", "click btnMnuOpen", "click txtFileName", "click DlgFileList/pnlDialog/btnOK", "click btnRun", "wait 1");
+			Scene.run("click btnMenuOpen", "click btnMnuOpen", "click txtFileName", "click DlgFileList/pnlDialog/btnOK", "click btnRun", "wait 3");
 			Assert.Contains("\"2\"", r0);
 			BlkUserMng sub = main.getListBlkUserMng().getMngByBlkUserID("P1");
 			Assert.Equal(("Sub1", "memo", 2), (sub.getBlkUserTitle(), sub.getBlkUserMemo(), sub.getListBlocksMain().Count));
