@@ -21,10 +21,6 @@ namespace UnityEngine
         public bool ignoreParentGroups { get; set; }
     }
 
-    public sealed partial class CanvasRenderer : Component
-    {
-    }
-
     public sealed partial class Camera : Behaviour
     {
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
@@ -93,13 +89,10 @@ namespace UnityEngine
 
     public partial class TextAsset : Object
     {
-        byte[] m_Bytes = new byte[0];
         string m_Text = "";
         public TextAsset() { }
-        public TextAsset(string text) { m_Text = text ?? ""; m_Bytes = System.Text.Encoding.UTF8.GetBytes(m_Text); }
-        internal TextAsset(string text, byte[] bytes) { m_Text = text; m_Bytes = bytes; }
+        internal TextAsset(string text) { m_Text = text; }
         public string text => m_Text;
-        public byte[] bytes => m_Bytes;
         public override string ToString() => m_Text;
     }
 }

@@ -194,7 +194,6 @@ namespace UnityEngine
         // ---- Invoke
         internal static void AddInvoke(MonoBehaviour mb, string name, float t) => s_Invokes.Add((mb, name, Time.timeAsDouble + Math.Max(0f, t)));
         internal static void CancelInvoke(MonoBehaviour mb, string name) => s_Invokes.RemoveAll(i => ReferenceEquals(i.mb, mb) && (name == null || i.name == name));
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => s_Invokes.Exists(i => ReferenceEquals(i.mb, mb) && i.name == name);
 
         // ---- coroutines
         internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator e)
@@ -211,11 +210,6 @@ namespace UnityEngine
             s_Routines.Add(r);
             r.Step();
             return r.Handle;
-        }
-        internal static void StopCoroutine(MonoBehaviour mb, Coroutine c, IEnumerator e)
-        {
-            foreach (Routine r in s_Routines)
-                if (ReferenceEquals(r.Owner, mb) && ((c != null && ReferenceEquals(r.Handle, c)) || (e != null && r.Stack.Contains(e)))) r.Done = true;
         }
         internal static void StopAllCoroutines(MonoBehaviour mb) { foreach (Routine r in s_Routines) if (ReferenceEquals(r.Owner, mb)) r.Done = true; }
 
@@ -235,7 +229,6 @@ namespace UnityEngine
                 {
                     case null: return false;
                     case WaitForSeconds w: return Time.timeAsDouble + Tolerance < WaitStart + w.m_Seconds;
-                    case CustomYieldInstruction c: return c.keepWaiting;
                     case Coroutine c: return c.m_Routine != null && !c.m_Routine.Done;
                     default: return false;
                 }
@@ -252,10 +245,9 @@ namespace UnityEngine
                         IEnumerator top = Stack.Peek();
                         if (!top.MoveNext()) { Stack.Pop(); continue; }
                         object y = top.Current;
-                        if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { Stack.Push(nested); continue; }
+                        if (y is IEnumerator nested) { Stack.Push(nested); continue; }
                         Wait = y;
                         WaitStart = Time.timeAsDouble;
-                        if (y is WaitForSecondsRealtime wr) wr.m_Start = Time.realtimeAsDouble;
                         return;
                     }
                     Done = true;
@@ -274,7 +266,6 @@ namespace UnityEngine
         public static float unscaledTime => (float)s_Real;
         public static float realtimeSinceStartup => (float)s_Real;
         public static double realtimeSinceStartupAsDouble => s_Real;
-        internal static double realtimeAsDouble => s_Real;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         internal static void Advance(float dt)
@@ -289,39 +280,4 @@ namespace UnityEngine
     public partial class YieldInstruction { }
     public sealed partial class Coroutine : YieldInstruction { internal EngineLoop.Routine m_Routine; internal Coroutine() { } }
     public sealed partial class WaitForSeconds : YieldInstruction { internal float m_Seconds; public WaitForSeconds(float seconds) { m_Seconds = seconds; } }
-    public abstract partial class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-    public partial class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal double m_Start = double.NaN;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (double.IsNaN(m_Start)) m_Start = Time.realtimeAsDouble;
-                if (Time.realtimeAsDouble + 1e-5 < m_Start + waitTime) return true;
-                m_Start = double.NaN;
-                return false;
-            }
-        }
-    }
-    public sealed partial class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-    public sealed partial class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
 }

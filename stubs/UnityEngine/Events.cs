@@ -8,9 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     [Serializable]
     public abstract partial class UnityEventBase
@@ -22,13 +19,8 @@ namespace UnityEngine.Events
         /// <summary>Stand-in only: an inspector-wired listener: target.methodName(args), or with the event's arguments when args is empty and such an overload exists.</summary>
         public void AddPersistentListener(Object target, string methodName, params object[] args)
             => m_Persistent.Add(new PersistentCall { Target = target, Method = methodName, Args = args ?? new object[0] });
-        public int GetPersistentEventCount() => m_Persistent.Count;
-        public Object GetPersistentTarget(int index) => m_Persistent[index].Target;
-        public string GetPersistentMethodName(int index) => m_Persistent[index].Method;
-        public void RemoveAllListeners() => m_Runtime.Clear();
 
         protected void AddDelegate(Delegate d) { if (d != null) m_Runtime.Add(d); }
-        protected void RemoveDelegate(Delegate d) { int i = m_Runtime.FindLastIndex(x => Equals(x, d)); if (i >= 0) m_Runtime.RemoveAt(i); }
 
         protected void InvokeAll(params object[] eventArgs)
         {
@@ -73,35 +65,12 @@ namespace UnityEngine.Events
     public partial class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddDelegate(call);
-        public void RemoveListener(UnityAction call) => RemoveDelegate(call);
         public void Invoke() => InvokeAll();
     }
     [Serializable]
     public partial class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
         public void Invoke(T0 arg0) => InvokeAll(arg0);
-    }
-    [Serializable]
-    public partial class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1) => InvokeAll(arg0, arg1);
-    }
-    [Serializable]
-    public partial class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) => InvokeAll(arg0, arg1, arg2);
-    }
-    [Serializable]
-    public partial class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveDelegate(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) => InvokeAll(arg0, arg1, arg2, arg3);
     }
 }

@@ -24,7 +24,7 @@ namespace UnityEngine
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-    public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
+    public enum DeviceOrientation { Unknown = 0 }
 
     public partial struct Touch
     {
@@ -50,7 +50,6 @@ namespace UnityEngine
         }
         public static void SetMousePosition(Vector2 screenPos) { s_Mouse = new Vector3(screenPos.x, screenPos.y, 0); }
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
-        public static void SetMouseScrollDelta(Vector2 delta) { s_Scroll = delta; }
         public static void AddInputString(string s) { s_Typed += s; }
         internal static void Roll() { s_Down.Clear(); s_Up.Clear(); s_Typed = ""; s_Scroll = Vector2.zero; }
         internal static void Clear() { s_Held.Clear(); Roll(); s_Mouse = Vector3.zero; }
@@ -61,7 +60,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => s_Held.Count > 0;
         public static bool anyKeyDown => s_Down.Count > 0;
         public static string inputString => s_Typed;
         public static Vector3 mousePosition => s_Mouse;

@@ -26,7 +26,6 @@ namespace UnityEngine
         static string Norm(string path) => path.Replace('\\', '/').Trim('/');
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             if (path == null) return null;
@@ -41,7 +40,7 @@ namespace UnityEngine
                 foreach (string ext in s_TextExt)
                 {
                     string f = Path.Combine(RootFolder, path + ext);
-                    if (File.Exists(f)) { byte[] b = File.ReadAllBytes(f); return new TextAsset(File.ReadAllText(f, Encoding.UTF8), b) { name = LastSegment(path) }; }
+                    if (File.Exists(f)) return new TextAsset(File.ReadAllText(f, Encoding.UTF8)) { name = LastSegment(path) };
                 }
             }
             if (type == typeof(Object) || type == typeof(GameObject) || type == typeof(TextAsset) || typeof(Component).IsAssignableFrom(type)
@@ -118,8 +117,7 @@ namespace UnityEngine
     }
     public enum SystemLanguage
     {
-        Chinese = 6, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23,
-        Portuguese = 28, Russian = 30, Spanish = 34, Unknown = 42
+        English = 10, Japanese = 22
     }
 
     public static partial class Application
@@ -187,7 +185,6 @@ namespace UnityEngine
     public static partial class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft = 0, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft = 0, UpperRight = 2, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerRight = 8 }
 
     public partial struct UIVertex
     {
@@ -11,7 +11,7 @@ namespace UnityEngine
         public Vector3 normal;
         public Vector4 tangent;
         public Color32 color;
-        public Vector4 uv0, uv1, uv2, uv3;
+        public Vector4 uv0;
         public static UIVertex simpleVert = new UIVertex
         {
             position = Vector3.zero, normal = new Vector3(0, 0, -1), tangent = new Vector4(1, 0, 0, -1),
@@ -30,7 +30,6 @@ namespace UnityEngine
     {
         public IList<UICharInfo> characters { get; set; } = new List<UICharInfo>();
         public Rect rectExtents { get; set; }
-        public int characterCount => characters.Count;
     }
 }
 

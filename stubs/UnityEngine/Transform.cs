@@ -44,7 +44,6 @@ namespace UnityEngine
         public Vector3 lossyScale => m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale);
 
         public Vector3 TransformPoint(Vector3 p) { for (Transform t = this; t != null; t = t.m_Parent) p = t.ToParent(p); return p; }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var chain = new List<Transform>();
@@ -52,13 +51,6 @@ namespace UnityEngine
             for (int i = chain.Count - 1; i >= 0; i--) p = chain[i].FromParent(p);
             return p;
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
-        public Vector3 TransformDirection(Vector3 v) => rotation * v;
-        public Vector3 InverseTransformDirection(Vector3 v) => Quaternion.Inverse(rotation) * v;
-        public void Translate(Vector3 v) { localPosition = localPosition + v; }
-        public void Rotate(float x, float y, float z) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(x, y, z); }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
@@ -81,7 +73,6 @@ namespace UnityEngine
             return cur;
         }
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (Object.IsNull(p)) p = null;
@@ -120,7 +111,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true); }
 
         /// <summary>Swaps this Transform for a RectTransform in place (AddComponent&lt;RectTransform&gt;).</summary>
         internal void ReplaceWith(RectTransform rt)
@@ -139,7 +129,6 @@ namespace UnityEngine
     public sealed partial class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
         internal Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100, 100), m_Pivot = new Vector2(0.5f, 0.5f);
@@ -195,14 +184,6 @@ namespace UnityEngine
             int i = (int)axis; Rect pr = ParentRect();
             m_SizeDelta[i] = size - (i == 0 ? pr.width : pr.height) * (m_AnchorMax[i] - m_AnchorMin[i]);
         }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int i = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            m_AnchorMin[i] = m_AnchorMax[i] = end ? 1 : 0;
-            m_SizeDelta[i] = size;
-            m_AnchoredPosition[i] = end ? -inset - size * (1 - m_Pivot[i]) : inset + size * m_Pivot[i];
-        }
         /// <summary>Corners in local space: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetLocalCorners(Vector3[] corners)
         {
@@ -216,7 +197,6 @@ namespace UnityEngine
             GetLocalCorners(corners);
             for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
-        public void ForceUpdateRectTransforms() { }
     }
 
     public static partial class RectTransformUtility
@@ -232,11 +212,5 @@ namespace UnityEngine
             localPoint = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
             return true;
         }
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
-            return true;
-        }
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => new Vector2(worldPoint.x, worldPoint.y);
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine.EventSystems
 		protected readonly EventSystem m_EventSystem;
 		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 		public bool used { get; private set; }
-		public void Use() { used = true; }
 		public void Reset() { used = false; }
 		public GameObject selectedObject
 		{
@@ -31,7 +30,7 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public enum InputButton { Left = 0 }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { eligibleForClick = false; useDragThreshold = true; }
 
@@ -61,20 +60,14 @@ namespace UnityEngine.EventSystems
 	public struct RaycastResult
 	{
 		public GameObject gameObject { get; set; }
-		public BaseRaycaster module;
-		public float distance;
-		public int index;
-		public int depth;
-		public int sortingOrder;
-		public Vector2 screenPosition;
 		public bool isValid { get { return gameObject != null; } }
 	}
 
 	public enum EventTriggerType
 	{
 		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6,
-		Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12,
-		BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16,
+		Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, InitializePotentialDrag = 12,
+		BeginDrag = 13, EndDrag = 14,
 	}
 
 	public interface IEventSystemHandler { }

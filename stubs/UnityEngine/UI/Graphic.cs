@@ -183,7 +183,7 @@ namespace UnityEngine.UI
 		/// <summary>Hit test of every active raycast-target Graphic under a Canvas, front-most first.</summary>
 		internal static void RaycastGraphics(Vector2 sp, List<RaycastResult> results)
 		{
-			var hits = new List<(Graphic g, int order, List<int> path, Canvas canvas)>();
+			var hits = new List<(Graphic g, int order, List<int> path)>();
 			// As the screen-space raycaster: a point off the display hits nothing.
 			if (sp.x < 0 || sp.y < 0 || sp.x > Screen.width || sp.y > Screen.height) return;
 			foreach (Graphic g in s_Enabled.ToArray())
@@ -193,20 +193,14 @@ namespace UnityEngine.UI
 				Canvas sorting = SortingCanvas(g.transform, out Canvas nearest);
 				if (sorting == null || !nearest.isActiveAndEnabled) continue;
 				if (!g.Raycast(sp, null)) continue;
-				hits.Add((g, sorting.sortingOrder, HierarchyPath(g.transform), sorting));
+				hits.Add((g, sorting.sortingOrder, HierarchyPath(g.transform)));
 			}
 			hits.Sort((x, y) => x.order != y.order ? y.order.CompareTo(x.order) : ComparePaths(y.path, x.path));
 			for (int i = 0; i < hits.Count; i++)
 			{
-				Canvas root = hits[i].canvas.rootCanvas;
 				results.Add(new RaycastResult
 				{
 					gameObject = hits[i].g.gameObject,
-					module = root != null ? root.GetComponent<GraphicRaycaster>() : null,
-					index = i,
-					depth = hits[i].path.Count,
-					sortingOrder = hits[i].order,
-					screenPosition = sp,
 				});
 			}
 		}

@@ -10,7 +10,7 @@ namespace UnityEngine.UI
 {
 	public partial class InputField : Selectable, IUpdateSelectedHandler
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+		public enum ContentType { Standard, DecimalNumber }
 
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
@@ -53,7 +53,7 @@ namespace UnityEngine.UI
 		void UpdateLabel()
 		{
 			if (m_TextComponent != null)
-				m_TextComponent.text = m_ContentType == ContentType.Password || m_ContentType == ContentType.Pin ? new string('*', m_Text.Length) : m_Text;
+				m_TextComponent.text = m_Text;
 			if (m_Placeholder != null) m_Placeholder.enabled = m_Text.Length == 0;
 		}
 
@@ -88,10 +88,7 @@ namespace UnityEngine.UI
 			bool lead = m_Caret == 0 && !m_Text.StartsWith("-");
 			switch (m_ContentType)
 			{
-				case ContentType.IntegerNumber: return char.IsDigit(c) || (c == '-' && lead);
 				case ContentType.DecimalNumber: return char.IsDigit(c) || (c == '-' && lead) || (c == '.' && m_Text.IndexOf('.') < 0);
-				case ContentType.Pin: return char.IsDigit(c);
-				case ContentType.Alphanumeric: return char.IsLetterOrDigit(c);
 				default: return true;
 			}
 		}

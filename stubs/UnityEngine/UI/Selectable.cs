@@ -171,7 +171,6 @@ namespace UnityEngine.UI
 			set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
 		}
 		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
 		void Set(float input, bool sendCallback)
 		{
