@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (Canvas, CanvasGroup, CanvasRenderer, Camera, audio, and asset types): written from the callers in src/ and Unity's documented behaviour, not Unity's code.
+// Stand-in for the Unity engine (Canvas, CanvasGroup, Camera, audio, and asset types): written from the callers in src/ and Unity's documented behaviour, not Unity's code.
 // No renderer and no audio output: components keep their state so the result of a job can be read.
 using System;
 
