@@ -2329,20 +2329,21 @@ namespace ProgrammingBlock {
 
             // 変数・レジスタ選択値を切り替える
             if (curSelVarRegFrom == 1) {
-                // The switch writes blkDispData directly, so no undo unit is recorded for it.
+                // The switch goes through setBlkDispData, so it is recorded as an undo unit.
                 if (blkDispData.fromSel1 == ENSelVarReg.Var) {
-                    blkDispData.setData(ENBlkBaseDataType.fromSel1, ENSelVarReg.Reg);
+                    setBlkDispData(ENBlkBaseDataType.fromSel1, ENSelVarReg.Reg);
                 } else {
-                    blkDispData.setData(ENBlkBaseDataType.fromSel1, ENSelVarReg.Var);
+                    setBlkDispData(ENBlkBaseDataType.fromSel1, ENSelVarReg.Var);
                 }
 
             } else {
                 if (blkDispData.fromSel2 == ENSelVarReg.Var) {
-                    blkDispData.setData(ENBlkBaseDataType.fromSel2, ENSelVarReg.Reg);
+                    setBlkDispData(ENBlkBaseDataType.fromSel2, ENSelVarReg.Reg);
                 } else {
-                    blkDispData.setData(ENBlkBaseDataType.fromSel2, ENSelVarReg.Var);
+                    setBlkDispData(ENBlkBaseDataType.fromSel2, ENSelVarReg.Var);
                 }
             }
+            setChanged();
 
             // 変数／レジスタボタンの表示を切替
             setSelVarRegImage();

@@ -70,6 +70,22 @@ namespace ProgrammingBlock.Tests
 		}
 
 		[Fact]
+		public void varRegSwitchIsAChangeAndIsUndoneAndRedone()
+		{
+			Scene.start();
+			// Advanced level, for the undo buttons.
+			Scene.run("click btnMenuOpen", "click btnMnuOption", "click DlgMessage/pnlDialog/btnOK");
+			Scene.run("drag " + P + "BlkRegPlus 509 403", "click btnMenuOpen", "click btnMnuSave", "type inpFileName vr",
+				"click DlgFileList/pnlDialog/btnOK");
+			Scene.run("click " + G + "BlkRegPlus", "click " + G + "BlkRegPlus", "click CanvMain/BlkRegPlus/imgBlkBaseBack/txbFromVar2",
+				"click btnSelVarReg", "click btnUndo");
+			Assert.Equal(ENSelVarReg.Var, data("BlkRegPlus").fromSel2);
+			Scene.run("click btnRedo");
+			Assert.Equal(ENSelVarReg.Reg, data("BlkRegPlus").fromSel2);
+			Assert.Contains("[E3002]", Scene.run("click 1500,100", "wait 0.3", "click btnMenuOpen", "click btnMnuNew", "show DlgMessage"));
+		}
+
+		[Fact]
 		public void numberKeyboardAndPhysicalKeysEditTheNumberAndLongPressShowsAll()
 		{
 			Scene.start();
