@@ -36,9 +36,10 @@ namespace ProgrammingBlockHost
 			img("imgIcon", t, 10, 10, 70, 70);
 			lbl("lblTitle", t, "", 10, 85, 180, 50, 26, TextAnchor.MiddleCenter);
 			lbl("lblSelect1", t, "", 90, 12, 100, 30, 20);
-			drp("cmbTgt1", t, 90, 20, 100, 42, false, true);
+			// If and While show cmbTgt1, cmbSelect1 and the first source together, one row each.
+			drp("cmbTgt1", t, 90, 16, 100, 42, false, true);
 			drp("cmbTgt2", t, 90, 60, 100, 42, false, true);
-			drp("cmbSelect1", t, 90, 20, 100, 42, true, true);
+			drp("cmbSelect1", t, 90, 58, 100, 42, true, true);
 			for (int i = 1; i <= 2; i++)
 			{
 				float y = i == 1 ? 100 : 144;
@@ -211,10 +212,12 @@ namespace ProgrammingBlockHost
 			tgl("tglUserLevelNovice", g, 0, 0, 240, 40, "RES:Prefab_tglUserLevelNovice", lv).onValueChanged
 				.AddPersistentListener(d, nameof(DlgOption.eventTglUserLevelNovice_ValueChanged));
 			tgl("tglUserLevelAdvanced", g, 250, 0, 240, 40, "RES:Prefab_tglUserLevelAdvanced", lv);
-			g = row("UseToioBlocks");
-			Transform toio = node("pnlUseToioBlocks", g, 0, 0, 650, 40, typeof(Image)).transform;
+			// The toio row's label is inside pnlUseToioBlocks, so both hide where toio is not offered.
+			Transform toio = node("pnlUseToioBlocks", p, 20, y, 960, 40, typeof(Image)).transform;
+			y += 55;
 			toio.GetComponent<Image>().color = new Color(1, 1, 1, 0);
-			tgl("tglUseToioBlocks", toio, 0, 0, 490, 40, "RES:Prefab_tglUseToioBlocks").onValueChanged
+			lbl("lblUseToioBlocks", toio, "RES:Prefab_lblUseToioBlocks", 0, 0, 300, 40);
+			tgl("tglUseToioBlocks", toio, 310, 0, 490, 40, "RES:Prefab_tglUseToioBlocks").onValueChanged
 				.AddPersistentListener(d, nameof(DlgOption.eventTglUseToioBlocks_ValueChange));
 			g = row("NumReg");
 			ToggleGroup rg = g.gameObject.AddComponent<ToggleGroup>();

@@ -38,8 +38,10 @@ namespace UnityEngine.Android
     public partial struct Permission
     {
         public const string FineLocation = "android.permission.ACCESS_FINE_LOCATION";
-        public static bool HasUserAuthorizedPermission(string permission) => true;
-        public static void RequestUserPermission(string permission) { }
+        // Nothing is granted at the start; a request is granted, as when the user presses Allow.
+        static readonly HashSet<string> granted = new HashSet<string>();
+        public static bool HasUserAuthorizedPermission(string permission) => granted.Contains(permission);
+        public static void RequestUserPermission(string permission) { granted.Add(permission); }
     }
 }
 

@@ -118,6 +118,22 @@ namespace ProgrammingBlock.Tests
 			Assert.Equal(new[] { "3", "6", "3", "1" }, new[] { reg(0), reg(1), reg(2), reg(3) });
 		}
 
+		[Fact]
+		public void ifComparesTheRegisterPickedByClickingItsDropdown()
+		{
+			startAdvanced();
+			put("BlkRegSet", 0, 0, "20", tgt1: 2);
+			put("BlkCtrlIf", 1, 0);                                  // if R0 < 10 (ST) go right; R2 is picked below
+			put("BlkRegSet", 2, 0, "1", tgt1: 3);
+			put("BlkRegSet", 1, 1, "2", tgt1: 3);
+			Scene.run("click 509,373", "click 509,373", "click CanvMain/BlkCtrlIf/cmbTgt1");
+			Match item = Regex.Match(Scene.run("show CanvMain/BlkCtrlIf/cmbTgt1"), @"Item 2: R2 \[(\d+),(\d+),(\d+),(\d+)\]");
+			int at(int i) => int.Parse(item.Groups[i].Value);
+			Scene.run($"click {at(1) + at(3) / 2},{at(2) + at(4) / 2}", "click 1500,100", "wait 0.3");
+			runFastest();
+			Assert.Equal(new[] { "20", "2" }, new[] { reg(2), reg(3) });
+		}
+
 		[Theory]
 		[InlineData("BlkRegDevide", "1", "0", "R1007")]
 		[InlineData("BlkRegModulo", "1", "0", "R1008")]
@@ -292,8 +308,8 @@ namespace ProgrammingBlock.Tests
 			put("BlkRegAsk", 0, 0);
 			put("BlkRegAsk", 1, 0, tgt1: 1);
 			put("BlkRegSet", 2, 0, "1", tgt1: 2);
-			Scene.run("click btnRun", "wait 0.5", "type DlgInput/pnlDialog/inpText 42", "click DlgInput/pnlDialog/btnOK", "wait 0.5");
-			Assert.Equal("42", reg(0));
+			Scene.run("click btnRun", "wait 0.5", "type DlgInput/pnlDialog/inpText 12a", "click DlgInput/pnlDialog/btnOK", "wait 0.5");
+			Assert.Equal("12", reg(0));                                             // a number field takes no letters
 			Scene.run("type DlgInput/pnlDialog/inpText", "click DlgInput/pnlDialog/btnOK", "wait 0.5");
 			Assert.Contains("btnOK [", Scene.run("show DlgInput"));                 // an empty reply is not taken
 			Scene.run("click DlgInput/pnlDialog/btnCancel", "wait 0.5");

@@ -42,10 +42,13 @@ namespace UnityEngine.UI
 
 		void SetText(string value, bool sendCallback)
 		{
-			value = value ?? "";
-			if (m_Text == value) return;
-			m_Text = value;
-			m_Caret = m_Text.Length;
+			// As in Unity, text that is set passes the same content type check as typed keys.
+			string before = m_Text;
+			m_Text = "";
+			m_Caret = 0;
+			foreach (char c in value ?? "")
+				if (m_ContentType == ContentType.Standard || Accepts(c)) { m_Text += c; m_Caret++; }
+			if (m_Text == before) return;
 			UpdateLabel();
 			if (sendCallback) m_OnValueChanged.Invoke(m_Text);
 		}
