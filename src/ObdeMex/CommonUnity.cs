@@ -237,10 +237,7 @@ namespace ObdeMex
         {
             Vector2 min = rtf.offsetMin;
             Vector2 max = rtf.offsetMax;
-            if (left.HasValue) min.x = left.Value;
-            if (bottom.HasValue) min.y = bottom.Value;
-            if (right.HasValue) max.x = right.Value;
-            if (top.HasValue) max.y = top.Value;
+            setSides(ref min, ref max, left, top, right, bottom);
             rtf.offsetMin = min;
             rtf.offsetMax = max;
         }
@@ -253,12 +250,20 @@ namespace ObdeMex
         {
             Vector2 min = rtf.anchorMin;
             Vector2 max = rtf.anchorMax;
+            setSides(ref min, ref max, left, top, right, bottom);
+            rtf.anchorMin = min;
+            rtf.anchorMax = max;
+        }
+
+        /// <summary>
+        /// Left and bottom go into min, right and top into max; a side left null keeps its value.
+        /// </summary>
+        private static void setSides(ref Vector2 min, ref Vector2 max, float? left, float? top, float? right, float? bottom)
+        {
             if (left.HasValue) min.x = left.Value;
             if (bottom.HasValue) min.y = bottom.Value;
             if (right.HasValue) max.x = right.Value;
             if (top.HasValue) max.y = top.Value;
-            rtf.anchorMin = min;
-            rtf.anchorMax = max;
         }
 
         /// <summary>
