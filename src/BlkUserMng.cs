@@ -235,7 +235,7 @@ namespace ProgrammingBlock
 
         public void setPanelSize(bool redrawBlks)
         {
-            panelBlks.setMeshNumSize(true);
+            panelBlks.setMeshNumSize(redrawBlks);
         }
 
         // ユーザーブロックマネージャのDTSVからリカバリする

@@ -76,7 +76,10 @@ namespace ProgrammingBlock
                 if (blk.GetType() == typeof(BlkUser))
                 {
                     if (blk.getBlkUserMng() == mng)
+                    {
+                        Object.Destroy(blk.gameObject);
                         RemoveAt(i);
+                    }
                 }
             }
         }

@@ -211,7 +211,7 @@ namespace ProgrammingBlock
     {
         private ENUndoBlkUserMngType undoType;
 
-        //追加時はbefをnull
+        //追加時のbefは、追加前に表示していたマネージャ
         private CLDtsvBlkUserMng dtsvBef;
 
         //削除時はaftをnull

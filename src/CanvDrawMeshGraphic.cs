@@ -99,11 +99,11 @@ namespace ProgrammingBlock {
 		/// テキスト全消去
 		/// </summary>
 		private void clearAllText() {
-			// Every Text under this object is destroyed, not only the ones in listTxtAxisValue,
-			// which is never cleared here.
+			// Every Text under this object is destroyed, not only the ones in listTxtAxisValue.
 			foreach (Text txtAxisValue in gameObject.GetComponentsInChildren<Text>()) {
 				Destroy(txtAxisValue.gameObject);
 			}
+			listTxtAxisValue.Clear();
 		}
 
 		/// <summary>

@@ -50,13 +50,13 @@ namespace ProgrammingBlock {
 		/// </summary>
 		/// <param name="vh">vh</param>
 		protected override void OnPopulateMesh(VertexHelper vh) {
-			// A part that has not been assigned a number leaves the vertex buffer unchanged
-			// instead of clearing it.
+			// The vertex buffer is cleared first, so a part that has not been assigned a number
+			// draws nothing.
+			vh.Clear();
+
 			if (partNo == -1) {
 				return;
 			}
-
-			vh.Clear();
 
 			if (main == null || main.runMain == null || main.pnlDrawAreaMain == null) {
 				return;

@@ -125,11 +125,12 @@ namespace ProgrammingBlock {
         /// <param name="blk">blk==nullのとき、すべてのブロックを選択解除</param>
         /// <param name="flgAdd">true=追加選択。false=置換え選択。blk==nullの時は無視</param>
         protected void setBlkSelectedBase( BlkBase blk, bool flgAdd) {
-            // Replace mode makes this block the only selection; a null block is added as an entry,
-            // not treated as clear.
-            if( !flgAdd) {
+            // Replace mode makes this block the only selection; a null block clears the selection.
+            if( !flgAdd || blk == null) {
                 this.listBlkSelected.Clear();
-                this.listBlkSelected.Add( blk);
+                if( blk != null) {
+                    this.listBlkSelected.Add( blk);
+                }
                 return;
             }
 
