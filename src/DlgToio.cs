@@ -94,6 +94,8 @@ namespace ProgrammingBlock {
             // The dropdown index comes from the saved mat ID, so the option order must match the
             // order of toioMattList.
             drpPlayMattSelect.value = mattList.getIxByID(Settings.curToioMattID);
+            // The first mat leaves the value unchanged, so the caption is refreshed here.
+            drpPlayMattSelect.RefreshShownValue();
 
             // toioの必要接続数に関するトグルボタン
             tglToioMattSafe.isOn = Settings.flgToioMattSafe;

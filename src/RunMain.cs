@@ -82,7 +82,8 @@ namespace ProgrammingBlock
             pnlRunSpeedDummy = CommonUnity.getCompDecendant<Image>(this.gameObject, "pnlRunSpeedDummy");
             sldRunSpeed = CommonUnity.getCompDecendant<Slider>(this.gameObject, "sldRunSpeed");
 
-            sldRunSpeed.value = Settings.runWait;
+            // runWait above 6 is value * (value - 6) (see sldRunSpeed_ValueChanged), so the slider takes the value back.
+            sldRunSpeed.value = Settings.runWait > 6 ? 3f + (float)Math.Sqrt(9f + Settings.runWait) : Settings.runWait;
         }
 
         void Start()
@@ -1318,7 +1319,7 @@ namespace ProgrammingBlock
             return true;
         }
 
-        public bool getToioMattAngle(int angleVirtual)
+        public bool getToioMattAngle(out int angleVirtual)
         {
             angleVirtual = ToioMattList.convMattAngleRealToVirtual(main.toioMain.getToioPosAngle().getAngleReal());
             return true;

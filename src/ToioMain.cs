@@ -611,9 +611,17 @@ namespace ProgrammingBlock
 
             var connecter = new CubeConnecter(ConnectType.Auto);
             var task = connecter.Connect(peripheral);
+            var connected = await task;
+            // A cancel or timeout during the connect step releases the late cube instead of keeping it.
+            if (toioConnectStatus != ENToioConnectStatus.connecting)
+            {
+                if (connected != null)
+                    connecter.Disconnect(connected);
+                return;
+            }
             // Once the cube is assigned, the next status read switches to connected and applies
             // setToioConfig.
-            cube = await task;
+            cube = connected;
         }
 
         /// <summary>
@@ -841,8 +849,8 @@ namespace ProgrammingBlock
                 case Cube.TargetMoveRespondType.ToioIDmissed:
                     // IDmissedとなってしまうと、その位置情報を取得できない。
                     // 解消方法： ちょっと動かす
-                    tryRecoveryToioMattIDMissed();
-                    flgToioMattMoved = true;
+                    // The recovery sets the completed flag when its nudges are done.
+                    main.runMain.StartCoroutine(tryRecoveryToioMattIDMissed());
                     break;
                 default:
                     break;
@@ -917,19 +925,20 @@ namespace ProgrammingBlock
         /// <summary>
         /// toio座標が見つからない場合に、即時にちょっと移動するだけで解消する
         /// </summary>
-        void tryRecoveryToioMattIDMissed()
+        IEnumerator tryRecoveryToioMattIDMissed()
         {
-            // Blocks the calling thread for about 200 ms in total while it nudges forward and
-            // back.
+            // Nudges forward and back over about 200 ms as a coroutine, so the main thread is not
+            // blocked.
             moveToioMotor(20, 20, 0);
-            Thread.Sleep(50);
+            yield return new WaitForSeconds(0.05f);
             moveToioMotor(0, 0, 0);
-            Thread.Sleep(50);
+            yield return new WaitForSeconds(0.05f);
 
             moveToioMotor(-20, -20, 0);
-            Thread.Sleep(50);
+            yield return new WaitForSeconds(0.05f);
             moveToioMotor(0, 0, 0);
-            Thread.Sleep(50);
+            yield return new WaitForSeconds(0.05f);
+            flgToioMattMoved = true;
         }
 
 
