@@ -85,7 +85,7 @@ namespace ProgrammingBlock
 			// readValueList would still pick up.
 			this.delValueList(name);
 			for( int ix =0; ix< listStr.Count; ix++){
-				writeValue(this.getValueListKey( name, ix), listStr[ix]);
+				PlayerPrefs.SetString( this.getValueListKey( name, ix), listStr[ix]);
 			}
 		}
 		protected string readValueString( string name, string valueDefault){

@@ -61,9 +61,9 @@ namespace ProgrammingBlock {
         void showProgress() {
             float r = 0;
             // When the player is neither playing nor paused, for example after it ends, the bar is
-            // drawn full.
+            // drawn full; while the frame count is still unknown it stays empty.
             if (vdoPlayer.isPlaying||vdoPlayer.isPaused)
-                r = (float)vdoPlayer.frame / vdoPlayer.frameCount;
+                r = vdoPlayer.frameCount > 0 ? (float)vdoPlayer.frame / vdoPlayer.frameCount : 0f;
             else
                 r = 1f;
 

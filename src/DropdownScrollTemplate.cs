@@ -28,10 +28,9 @@ public class DropdownScrollTemplate : MonoBehaviour
 			var item     = transform.Find("Viewport/Content/Item").GetComponent<RectTransform>();
 
 			// The item height times the selected index, divided by the overflow height, gives how
-			// far to scroll. The value is clamped because a list that fits the viewport makes diff
-			// zero or negative.
+			// far to scroll. A list that fits the viewport (diff zero or negative) stays at the top.
 			var diff = content.rect.height - viewport.rect.height;
-			var offset = item.rect.height * dropdown.value / diff;
+			var offset = diff > 0 ? item.rect.height * dropdown.value / diff : 0f;
 			sr.verticalNormalizedPosition = 1 - Mathf.Clamp(offset, 0f, 1f);
 		}
 	}

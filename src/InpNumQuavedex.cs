@@ -392,13 +392,13 @@ namespace ProgrammingBlock {
         
       float posStart = getCharPosXTxt(ixChar, true);
 
-      // For left alignment the text is shifted by the negative start only when that exceeds the
-      // base width; otherwise it is placed at the base width.
-      if (-posStart > getBaseWidth()) {
+      // For left alignment a character that sticks out left of the text's origin is brought to the
+      // left edge; otherwise the text stays at its origin.
+      if (-posStart > 0) {
         txtMain.transform.setTFLocalPosX(-posStart);
         return;
       }
-      txtMain.transform.setTFLocalPosX(getBaseWidth());
+      txtMain.transform.setTFLocalPosX(0);
     }
 
     /// <summary>
@@ -778,7 +778,7 @@ namespace ProgrammingBlock {
 
     // ドラッグされた場合に行う処理
     private void event_PointerMove(Vector2 position) {
-      Vector2 posev = GetComponent<RectTransform>().transform.InverseTransformPoint(position);
+      Vector2 posev = pnlNumQuavedexBase.GetComponent<RectTransform>().InverseTransformPoint(position);
       int ixMouse = getCharIxFromPosXBase(posev.x);
 
       if (ixPointerDown == ixMouse) {

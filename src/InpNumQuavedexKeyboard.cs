@@ -168,9 +168,9 @@ namespace ProgrammingBlock {
         return true;
       }
 
-      // GetComponentInParent also checks the object itself, so this covers any descendant of the
+      // GetComponentInParent also checks the object itself, so this covers any descendant of this
       // keypad.
-      if (go.GetComponentInParent<InpNumQuavedexKeyboard>() != null) {
+      if (go.GetComponentInParent<InpNumQuavedexKeyboard>() == this) {
         return true;
       }
 

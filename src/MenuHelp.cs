@@ -110,8 +110,6 @@ namespace ProgrammingBlock {
                 CommonUnity.setCompActive( this.getBtnByName( "btnMnuHelpVideo"), false);
             }
 
-            CommonUnity.setCompActive( this.getBtnByName( "btnMnuHelpLoadUrl"), false);
-
             // Brought to the front so the opened menu is drawn over the block panels.
             CommonUnity.setCompToFront( this);
         }

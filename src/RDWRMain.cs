@@ -62,10 +62,11 @@ namespace ProgrammingBlock {
 		public void saveMain(string file, ENRDWRDevice dev)
 		{
 			CLXmlWriter	xw=null;
+			bool flgSaved = false;
 
 			try {
-				// If saveOpen or the write throws, the error is shown and the code below still
-				// runs.
+				// If saveOpen or the write throws, the error is shown and nothing is copied to the
+				// clipboard.
 				xw = saveOpen(file, dev);
 
 				xw.WriteStartDocument();
@@ -76,10 +77,11 @@ namespace ProgrammingBlock {
 				xw.endElement();
 				xw.WriteComment("end of document\r\n");
 				xw.WriteEndDocument();
+				flgSaved = true;
 			} catch(System.Exception e){
 				CommonBlk.subMessage(CommonBlk.convMsgIDToString("E1008_FileSaveError", file), e.ToString());
 			}
-			if(dev == ENRDWRDevice.devClipboard){
+			if(flgSaved && dev == ENRDWRDevice.devClipboard){
 				xw.Flush();
 				// The writer is flushed first so the MemoryStream holds the full UTF-8 document
 				// before it is copied.

@@ -112,20 +112,19 @@ namespace ProgrammingBlock
         private static List<string> recentFiles = new List<string>();
         /// <summary>
         /// The list holds at most CRecentFilesMaxNum entries, newest first, with no duplicates.
-        /// When the list is full, the last entry is removed even if the path is already present, so
-        /// a list of 10 can shrink to 9.
+        /// A path already present moves to the front; otherwise a full list drops its last entry.
         /// </summary>
         public static void addRecentFiles(string path)
         {
-            if (recentFiles.Count >= Settings.CRecentFilesMaxNum)
-            {
-                recentFiles.RemoveAt(recentFiles.Count - 1);
-            }
-
             int ix = recentFiles.IndexOf(path);
             if (ix != -1)
             {
                 recentFiles.RemoveAt(ix);
+            }
+
+            if (recentFiles.Count >= Settings.CRecentFilesMaxNum)
+            {
+                recentFiles.RemoveAt(recentFiles.Count - 1);
             }
 
             recentFiles.Insert(0, path);    // 最初に追加

@@ -103,6 +103,34 @@ namespace ProgrammingBlock.Tests
 		}
 
 		[Fact]
+		public void dragInANumberSelectsUpToThePointerAndALongDecimalShowsItsStart()
+		{
+			Scene.start();
+			string f = "CanvMain/BlkRegPlus/imgBlkBaseBack/txbFromVar";
+			Scene.run("drag " + P + "BlkRegPlus " + cell(1, 1), "click " + G + "BlkRegPlus", "click " + G + "BlkRegPlus", "click " + f + "1");
+			foreach (char c in "123456789") Scene.run("key " + c);
+			// "123456789" ends at the right edge, 13 pixels a digit: the press at the centre is before "4", 597 is left of the middle of "8".
+			Scene.run("drag " + f + "1 597 375");
+			Scene.comp<InpNumQuavedex>(f + "1").getSelection(out int from, out int to);
+			Assert.Equal((3, 6), (from, to));
+
+			Scene.run("click " + f + "2", "key Period");
+			foreach (char c in "1234567890123") Scene.run("key " + c);
+			Scene.run("click btnKeyClose", "wait 0.2");
+			string g = G + "BlkRegPlus/imgBlkBaseBack/txbFromVar2/pnlNumQuavedexBase";
+			Assert.InRange(left(g + "/txtMain"), left(g) - 20, left(g) + 20);
+		}
+
+		/// <summary>The screen x of the object's rect, or of its text's first character when it is a Text.</summary>
+		static float left(string name)
+		{
+			UnityEngine.GameObject go = ProgrammingBlockHost.HostConsole.Find(name);
+			UnityEngine.UI.Text t = go.GetComponent<UnityEngine.UI.Text>();
+			UnityEngine.Vector3 local = t != null ? (UnityEngine.Vector3)t.cachedTextGenerator.characters[0].cursorPos : (UnityEngine.Vector3)((UnityEngine.RectTransform)go.transform).rect.min;
+			return go.transform.TransformPoint(local).x;
+		}
+
+		[Fact]
 		public void fullWidthDigitFromTheKeyboardPathShowsE2001()
 		{
 			// No key of the host's keyboards gives a full-width digit (see the notes); this feeds one

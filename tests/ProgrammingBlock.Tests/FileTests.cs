@@ -1,4 +1,8 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using ProgrammingBlockHost;
@@ -134,6 +138,32 @@ namespace ProgrammingBlock.Tests
 			GUIUtility.systemCopyBuffer = "no program";
 			Scene.run("click " + Msg + "btnOK", "click btnMenuOpen", "click btnMnuOpen");
 			Assert.False(Scene.comp<Button>("btnClipboard").interactable);
+		}
+
+		[Fact]
+		public void loadFromUrlTakesOnlyHttpAddressesAndOpensTheProgramServedThere()
+		{
+			Scene.start();
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			string url = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+			free.Stop();
+			HttpListener server = new HttpListener();
+			server.Prefixes.Add(url);
+			server.Start();
+			Task.Run(() =>
+			{
+				HttpListenerContext c = server.GetContext();
+				byte[] b = Encoding.UTF8.GetBytes("<Programs><Program ID=\"Main\"><Block BlockType=\"BlkRegPlus\"><MeshX>0</MeshX><MeshY>0</MeshY></Block></Program></Programs>");
+				c.Response.OutputStream.Write(b, 0, b.Length);
+				c.Response.Close();
+			});
+			const string Inp = "DlgInput/pnlDialog/";
+			Scene.run("click btnShowHelp", "click btnMnuHelpLoadUrl", "type " + Inp + "inpText ftp://p.blk", "click " + Inp + "btnOK");
+			Assert.StartsWith("[T1006]", message());
+			Scene.run("click " + Msg + "btnOK", "type " + Inp + "inpText " + url + "p.blk", "click " + Inp + "btnOK");
+			server.Stop();
+			Assert.Contains("BlkRegPlus", blocks());
 		}
 
 		[Fact]
