@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Collections;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Android;
 using WebGLSupport;
