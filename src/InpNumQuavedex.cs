@@ -763,7 +763,7 @@ namespace ProgrammingBlock {
       lastPointerPos = pd.position;
       // The press is converted into the base panel's local space, matching the coordinates
       // getCharIxFromPosXBase expects.
-      Vector2 posPD = (Vector2)pnlNumQuavedexBase.GetComponent<RectTransform>().
+      Vector2 posPD = pnlNumQuavedexBase.GetComponent<RectTransform>().
         InverseTransformPoint(pd.position);
 
       ixPointerDown = getCharIxFromPosXBase(posPD.x);
