@@ -120,10 +120,10 @@ namespace ProgrammingBlock {
       // GetWorldCornersで戻る左下座標は、setRTFLocalLTbyFLT で必要とする updateMCPosition 呼び出し前の WorldPosition なので、変換が必要
 
 
-      Vector2 posTargetFLB = CommonBlk.convWorldPosToMCPosFLB((Vector2)rtfTarget.position);
+      Vector2 posTargetFLB = CommonBlk.convWorldPosToMCPosFLB(rtfTarget.position);
       // Corner index 3 of GetWorldCorners is the target's bottom-right corner, used to test
       // overlap with the keypad.
-      Vector2 posTargetOwn = CommonBlk.convMCPosFLBToOwnPos(rtfRoot, CommonBlk.convWorldPosToMCPosFLB((Vector2)arrayConerTarget[3])); ;
+      Vector2 posTargetOwn = CommonBlk.convMCPosFLBToOwnPos(rtfRoot, CommonBlk.convWorldPosToMCPosFLB(arrayConerTarget[3])); ;
       Vector2 posTryFLT = CommonUnity.convLocalPosToFLT(rtfRoot, posTargetOwn);
 
       // If the keypad's default corner would cover the target, it moves to the top-left origin
