@@ -123,7 +123,7 @@ namespace ProgrammingBlock {
       Vector2 posTargetFLB = CommonBlk.convWorldPosToMCPosFLB(rtfTarget.position);
       // Corner index 3 of GetWorldCorners is the target's bottom-right corner, used to test
       // overlap with the keypad.
-      Vector2 posTargetOwn = CommonBlk.convMCPosFLBToOwnPos(rtfRoot, CommonBlk.convWorldPosToMCPosFLB(arrayConerTarget[3])); ;
+      Vector2 posTargetOwn = CommonBlk.convMCPosFLBToOwnPos(rtfRoot, CommonBlk.convWorldPosToMCPosFLB(arrayConerTarget[3]));
       Vector2 posTryFLT = CommonUnity.convLocalPosToFLT(rtfRoot, posTargetOwn);
 
       // If the keypad's default corner would cover the target, it moves to the top-left origin
