@@ -113,7 +113,7 @@ namespace ProgrammingBlock {
 
       // Default spot is the bottom-right corner of the root, expressed as left-top offsets with y
       // negative downward.
-      var posCharLT = new Vector2(sizeRoot.x - sizeKB.x, -(sizeRoot.y - sizeKB.y));
+      var posKBLT = new Vector2(sizeRoot.x - sizeKB.x, -(sizeRoot.y - sizeKB.y));
 
       rtfTarget.GetWorldCorners(arrayConerTarget);
       // convWorldPosToMCPosFLBの呼び出しが必要な理由
@@ -128,12 +128,12 @@ namespace ProgrammingBlock {
 
       // If the keypad's default corner would cover the target, it moves to the top-left origin
       // instead.
-      if (posCharLT.x < posTryFLT.x
-        && posCharLT.y > posTryFLT.y) { // 重なったので調整必要
-        posCharLT = new Vector2(0, 0);
+      if (posKBLT.x < posTryFLT.x
+        && posKBLT.y > posTryFLT.y) { // 重なったので調整必要
+        posKBLT = new Vector2(0, 0);
       }
 
-      return posCharLT;
+      return posKBLT;
     }
 
     /// <summary>
