@@ -437,7 +437,7 @@ namespace ObdeMex
             float delta = Input.mouseScrollDelta.y;
             if (delta == 0f)
                 return;
-            if (!RectTransformUtility.RectangleContainsScreenPoint(scr.GetComponent<RectTransform>(), (Vector2)Input.mousePosition))
+            if (!RectTransformUtility.RectangleContainsScreenPoint(scr.GetComponent<RectTransform>(), Input.mousePosition))
                 return;
 
             RectTransform viewport = (scr.viewport != null) ? scr.viewport : scr.GetComponent<RectTransform>();
