@@ -86,8 +86,8 @@ namespace ObdeMex {
 				pnlDebug = CommonUnity.getCompDecendant<PnlDebug>(CommonUnity.getRootRTF().gameObject, "pnlDebug");
 			}
 
-			bool on0ff1 = CommonSub.convOnOffToggle(oft, CommonUnity.getCompActive(pnlDebug));
-			CommonUnity.setCompActive(pnlDebug,on0ff1);
+			bool showing = CommonSub.convOnOffToggle(oft, CommonUnity.getCompActive(pnlDebug));
+			CommonUnity.setCompActive(pnlDebug,showing);
 		}
 
 	}
