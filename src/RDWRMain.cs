@@ -181,8 +181,7 @@ namespace ProgrammingBlock {
 				break;
 
 			case ENRDWRDevice.devClipboard:
-				var xm = CommonUnity.getClipboard();
-				xr = new CLXmlReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xm)));
+				xr = new CLXmlReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(CommonUnity.getClipboard())));
 				break;
 			}
 			return xr;
