@@ -464,8 +464,7 @@ namespace ProgrammingBlock {
     /// <param name="posX">ベースの座標</param>
     /// <returns>文字インデックス</returns>
     private int getCharIxFromPosXBase(float posX) {
-      float posCorrect = convBasePosXToTxtPosX(posX);
-      return getCharIxFromPosXTxt(posCorrect);
+      return getCharIxFromPosXTxt(convBasePosXToTxtPosX(posX));
     }
 
     private int getCharIxFromPosXTxt(float posX) {
@@ -543,9 +542,7 @@ namespace ProgrammingBlock {
     /// 文字モノのフォントサイズに依存した座標から、入力コンポーネントの縮尺に依存した座標に変換する
     /// </summary>
     private float getCharPosXBase(int charIx, bool flgStart) {
-      float posx = getCharPosXTxt(charIx, flgStart);
-
-      return convTxtPosXToBasePosX(posx);
+      return convTxtPosXToBasePosX(getCharPosXTxt(charIx, flgStart));
     }
 
     /// <summary>
