@@ -284,7 +284,7 @@ namespace ProgrammingBlock {
         public static Vector2 getBlkSizePalet() {
             // Only user level 1 gets palette blocks one size step larger. Sizes outside the listed
             // steps are returned unchanged.
-            if (Settings.userLevel != 1) {
+            if (Settings.userLevel != Settings.CUserLevel_Novice) {
                 return Settings.paletBlkSize;
             }
             
