@@ -1958,7 +1958,7 @@ namespace ProgrammingBlock {
             // A register index read from a file that is beyond the current count raises the
             // register count. This happens before the value is stored.
             if (selIx >= Settings.numRegCur) {
-                main.runMain.setNumRegCur(20, false);
+                main.runMain.setNumRegCur(Settings.CNumRegMax, false);
             }
         }
 
