@@ -290,14 +290,14 @@ namespace ProgrammingBlock {
             
             // 初級者
             switch (Settings.paletBlkSize.x) {
-                case 60f:
-                    return new Vector2(75f, 75f);
-                case 75f:
-                    return new Vector2(90f, 90f);
-                case 90f:
-                    return new Vector2(110f, 110f);
-                case 110f:
-                    return new Vector2(130f, 130f);
+                case Settings.CMeshSizeXS:
+                    return new Vector2(Settings.CMeshSizeS, Settings.CMeshSizeS);
+                case Settings.CMeshSizeS:
+                    return new Vector2(Settings.CMeshSizeM, Settings.CMeshSizeM);
+                case Settings.CMeshSizeM:
+                    return new Vector2(Settings.CMeshSizeL, Settings.CMeshSizeL);
+                case Settings.CMeshSizeL:
+                    return new Vector2(Settings.CMeshSizeXL, Settings.CMeshSizeXL);
                 default:
                     return Settings.paletBlkSize;
             }
@@ -1463,11 +1463,11 @@ namespace ProgrammingBlock {
             switch (Settings.meshSize.x) {
                 // Smaller meshes get a larger enlargement factor, so edited blocks end up roughly
                 // similar in size. Unlisted sizes use 2.5.
-                case 60f: return 3.5f;
-                case 75f: return 3f;
-                case 90f: return 2.5f;
-                case 110f: return 2.0f;
-                case 130f: return 1.8f;
+                case Settings.CMeshSizeXS: return 3.5f;
+                case Settings.CMeshSizeS: return 3f;
+                case Settings.CMeshSizeM: return 2.5f;
+                case Settings.CMeshSizeL: return 2.0f;
+                case Settings.CMeshSizeXL: return 1.8f;
                 default: return 2.5f;
             }
         }
