@@ -1434,18 +1434,18 @@ namespace ProgrammingBlock {
 
             // margin を満たしてないなら、上に表示するように調整する
             trf.GetWorldCorners(blkCornerArray);
-            float ue = blkCornerArray[0].y - rootCornerArray[0].y;
+            float spaceBelow = blkCornerArray[0].y - rootCornerArray[0].y;
             // The block is lifted to keep that margin, but only by the space still free above it.
             // It never goes past the top of the root.
-            if (margin > 0f && margin > ue) {
-                float adjust = margin - ue;
-                float sita = rootCornerArray[2].y - blkCornerArray[2].y;   // 上はどれだけ余ってる？
+            if (margin > 0f && margin > spaceBelow) {
+                float adjust = margin - spaceBelow;
+                float spaceAbove = rootCornerArray[2].y - blkCornerArray[2].y;   // 上はどれだけ余ってる？
                 float newUp = 0f;
-                if (sita > 0f) {
-                    if (sita > adjust) {
+                if (spaceAbove > 0f) {
+                    if (spaceAbove > adjust) {
                         newUp = adjust;
                     } else {
-                        newUp = sita;
+                        newUp = spaceAbove;
                     }
                     pos.y += newUp;
                     trf.position = pos;
