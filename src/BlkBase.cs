@@ -1882,19 +1882,19 @@ namespace ProgrammingBlock {
                             // The older tag "Target" is read the same way as "Target1".
                             case "Target":
                                 // 下位バージョンの場合
-                                int tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.tgt1, tgtRegVal);
+                                int regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.tgt1, regVal);
                                 break;
                             case "Target1":
-                                tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.tgt1, tgtRegVal);
+                                regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.tgt1, regVal);
                                 break;
                             case "Target2":
-                                tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.tgt2, tgtRegVal);
+                                regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.tgt2, regVal);
                                 break;
                             case "FromSel1":
                                 // Any value other than "Var" is read as a register.
@@ -1916,17 +1916,17 @@ namespace ProgrammingBlock {
                                 setTxbFromVar(1, reader.getElementValue());
                                 break;
                             case "FromReg1":
-                                tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.fromReg1, tgtRegVal);
+                                regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.fromReg1, regVal);
                                 break;
                             case "FromVar2":
                                 setTxbFromVar(2, reader.getElementValue());
                                 break;
                             case "FromReg2":
-                                tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.fromReg2, tgtRegVal);
+                                regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.fromReg2, regVal);
                                 break;
                             case "Select1":
                                 setBlkDispData(ENBlkBaseDataType.selectUniv, reader.getElementValue());
