@@ -270,8 +270,7 @@ namespace ProgrammingBlock {
             } else {
                 // Grid blocks are 4 units smaller than a mesh cell, leaving a gap between
                 // neighbours. Example: mesh 75 gives 71.
-                Vector2 meshSizeMinus4 = Settings.meshSize - new Vector2(4f, 4f);
-                return meshSizeMinus4;
+                return Settings.meshSize - new Vector2(4f, 4f);
             }
         }
 
@@ -2161,9 +2160,8 @@ namespace ProgrammingBlock {
 
         private void eventBlk_OnPointerDown(BaseEventData data) {
             var pdata = (PointerEventData)data;
-            float curTime = Time.realtimeSinceStartup;
 
-            timeOnPointerDownLast = curTime;
+            timeOnPointerDownLast = Time.realtimeSinceStartup;
         }
 
         private void eventBlk_OnPointerUp(BaseEventData data) {
