@@ -226,13 +226,12 @@ namespace ProgrammingBlock
 
         /// <summary>
         /// Type names here are what files store and what newBlock matches, so renaming a block
-        /// class breaks older files unless an alias is added to lowerCompatibilityBlkNames. A
-        /// userLevel of 1 equals CUserLevel_Novice.
+        /// class breaks older files unless an alias is added to lowerCompatibilityBlkNames.
         /// </summary>
         private static CLBlkType[] arrayBlkType ={
-            new CLBlkType(typeof(BlkTTLMove), true, 1, ENBlockCategory.ttl),
-            new CLBlkType(typeof(BlkTTLPos), true, 1, ENBlockCategory.ttl),
-            new CLBlkType(typeof(BlkTTLRotate), true, 1, ENBlockCategory.ttl),
+            new CLBlkType(typeof(BlkTTLMove), true, Settings.CUserLevel_Novice, ENBlockCategory.ttl),
+            new CLBlkType(typeof(BlkTTLPos), true, Settings.CUserLevel_Novice, ENBlockCategory.ttl),
+            new CLBlkType(typeof(BlkTTLRotate), true, Settings.CUserLevel_Novice, ENBlockCategory.ttl),
             new CLBlkType(typeof(BlkTTLAngle), true, Settings.CUserLevel_Advanced, ENBlockCategory.ttl),
             new CLBlkType(typeof(BlkTTLColor), true, Settings.CUserLevel_Advanced, ENBlockCategory.ttl),
             new CLBlkType(typeof(BlkTTLWidth), true, Settings.CUserLevel_Advanced, ENBlockCategory.ttl),
@@ -246,10 +245,10 @@ namespace ProgrammingBlock
             new CLBlkType(typeof(BlkTxtOutCR), false, Settings.CUserLevel_Advanced, ENBlockCategory.txt),
             new CLBlkType(typeof(BlkTxtErase), false, Settings.CUserLevel_Advanced, ENBlockCategory.txt),
             new CLBlkType(typeof(BlkRegSet), true, Settings.CUserLevel_Advanced, ENBlockCategory.reg),
-            new CLBlkType(typeof(BlkRegPlus), true, 1, ENBlockCategory.reg),
-            new CLBlkType(typeof(BlkRegSubtract), true, 1, ENBlockCategory.reg),
-            new CLBlkType(typeof(BlkRegMultiply), true, 1, ENBlockCategory.reg),
-            new CLBlkType(typeof(BlkRegDevide), true, 1, ENBlockCategory.reg),
+            new CLBlkType(typeof(BlkRegPlus), true, Settings.CUserLevel_Novice, ENBlockCategory.reg),
+            new CLBlkType(typeof(BlkRegSubtract), true, Settings.CUserLevel_Novice, ENBlockCategory.reg),
+            new CLBlkType(typeof(BlkRegMultiply), true, Settings.CUserLevel_Novice, ENBlockCategory.reg),
+            new CLBlkType(typeof(BlkRegDevide), true, Settings.CUserLevel_Novice, ENBlockCategory.reg),
             new CLBlkType(typeof(BlkRegModulo), true, Settings.CUserLevel_Advanced, ENBlockCategory.reg),
             new CLBlkType(typeof(BlkRegPower), true, Settings.CUserLevel_Advanced, ENBlockCategory.reg),
             new CLBlkType(typeof(BlkRegSqrt), true, Settings.CUserLevel_Advanced, ENBlockCategory.reg),
@@ -264,7 +263,7 @@ namespace ProgrammingBlock
             new CLBlkType(typeof(BlkCtrlIf), true, Settings.CUserLevel_Advanced, ENBlockCategory.ctrl),
             new CLBlkType(typeof(BlkCtrlKey), false, Settings.CUserLevel_Advanced, ENBlockCategory.ctrl),
             new CLBlkType(typeof(BlkCtrlArrow), true, Settings.CUserLevel_Advanced, ENBlockCategory.ctrl),
-            new CLBlkType(typeof(BlkCtrlLoop), true, 1, ENBlockCategory.ctrl),
+            new CLBlkType(typeof(BlkCtrlLoop), true, Settings.CUserLevel_Novice, ENBlockCategory.ctrl),
             new CLBlkType(typeof(BlkCtrlWhile), true, Settings.CUserLevel_Advanced, ENBlockCategory.ctrl),
             new CLBlkType(typeof(BlkCtrlFor), true, Settings.CUserLevel_Advanced, ENBlockCategory.ctrl),
             new CLBlkType(typeof(BlkCtrlSleep), true, Settings.CUserLevel_Advanced, ENBlockCategory.ctrl),
