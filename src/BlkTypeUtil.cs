@@ -73,10 +73,10 @@ namespace ProgrammingBlock
 
         public static ENBlockCategory[] getAllCategory()
         {
-            int num = blockCategoryInfos.Length;
-            ENBlockCategory[] result = new ENBlockCategory[num];
+            int count = blockCategoryInfos.Length;
+            ENBlockCategory[] result = new ENBlockCategory[count];
 
-            for (int ix = 0; ix < num; ix++)
+            for (int ix = 0; ix < count; ix++)
             {
                 result[ix] = blockCategoryInfos[ix].cat;
             }
