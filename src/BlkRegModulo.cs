@@ -12,7 +12,7 @@ namespace ProgrammingBlock
         {
             base.Awake();
             // Only Japanese uses the base icon; every other language gets the English one.
-            if (Settings.getLanguage() == "ja")
+            if (Settings.getLanguage() == Settings.CLanguage_Setting_JA)
             {
                 imgIcon.sprite = CommonSub.getResourceImage("IconRegModulo");
             }
