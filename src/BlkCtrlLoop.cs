@@ -41,12 +41,12 @@ namespace ProgrammingBlock
 
         protected override BlkBase runLogic(RunMain runMain, RunCtrl ctrl)
         {
-            string apstr = ctrl.getBlkInfoString(this);
+            string blkInfoStr = ctrl.getBlkInfoString(this);
             long max = getFrom1Var().ToLong();
             long progNow;
 
             // The count is kept in block info, not a register, so the body cannot change it.
-            if (apstr != CInLoop)
+            if (blkInfoStr != CInLoop)
             {
                 progNow = 1;
             }
