@@ -36,8 +36,8 @@ namespace ProgrammingBlock
             CLVar varFrom1 = getFrom1Var();
 
             //セレクトボックスのインデックスを取得し、文字列に
-            string str = getSelectUniv();
-            if (runMain.compareReg(numTgt, varFrom1, str))
+            string compType = getSelectUniv();
+            if (runMain.compareReg(numTgt, varFrom1, compType))
             {
                 return ctrl.getRunNextRight();
             }
