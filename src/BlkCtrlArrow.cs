@@ -50,9 +50,8 @@ namespace ProgrammingBlock
 
         public ENArrowKeyboardKey getKeyCode()
         {
-            string str = getSelectUniv();
             // Case-insensitive parse of the selected text; text that is not an enum name throws.
-            return (ENArrowKeyboardKey)System.Enum.Parse(typeof(ENArrowKeyboardKey), str, true);
+            return (ENArrowKeyboardKey)System.Enum.Parse(typeof(ENArrowKeyboardKey), getSelectUniv(), true);
         }
     }
 }
