@@ -45,9 +45,8 @@ namespace ProgrammingBlock
 
         public KeyCode getKeyCode()
         {
-            string str = getSelectUniv();
             // The selected text must be a KeyCode name, case-insensitive; otherwise Parse throws.
-            return (KeyCode)System.Enum.Parse(typeof(KeyCode), str, true);
+            return (KeyCode)System.Enum.Parse(typeof(KeyCode), getSelectUniv(), true);
         }
     }
 }
