@@ -59,8 +59,7 @@ namespace ProgrammingBlock
                 case ENBlkRegAskStatus.ok:
                     // Input text is turned into a value by CLVar, so non-numeric text is kept as
                     // whatever CLVar makes of it.
-                    CLVar var = CLVar.getVarFromStr(inputStr);
-                    runMain.setReg(regTarget, var);
+                    runMain.setReg(regTarget, CLVar.getVarFromStr(inputStr));
                     // Reset to none so the next visit asks again.
                     statusBlkRegAsk = ENBlkRegAskStatus.none;
                     return ctrl.getRunNext();
