@@ -28,10 +28,10 @@ namespace ProgrammingBlock
         }
         protected override BlkBase runLogicToio(RunMain runMain, RunCtrl ctrl)
         {
-            String from1 = getSelectUniv();
+            String sndNumStr = getSelectUniv();
             // The selected item text is parsed as the sound number; Convert.ToInt32 throws if it
             // is not an integer string.
-            int sndNum = Convert.ToInt32(from1);
+            int sndNum = Convert.ToInt32(sndNumStr);
             runMain.makeToioSound(sndNum);
             return ctrl.getRunNext();
         }
