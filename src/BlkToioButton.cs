@@ -35,7 +35,7 @@ namespace ProgrammingBlock
             // 1 is stored while the cube's button is pressed (down), 0 while it is up.
             int rslt = (button == ENToioButtonStatus.down) ? 1 : 0;
 
-            runMain.setReg(tgt, new CLVar((long)rslt));
+            runMain.setReg(tgt, new CLVar(rslt));
 
             return ctrl.getRunNext();
         }
