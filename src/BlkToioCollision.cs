@@ -32,8 +32,7 @@ namespace ProgrammingBlock
             bool collision = runMain.chkToioCollision();
             int rslt = collision ? 1 : 0;
 
-            // The cast to long picks the integer CLVar constructor.
-            runMain.setReg(tgt, new CLVar((long)rslt));
+            runMain.setReg(tgt, new CLVar(rslt));
 
             return ctrl.getRunNext();
         }
