@@ -40,8 +40,8 @@ namespace ProgrammingBlock
 
             if (runMain.getToioMattPos(out Point pos))                         // ToioMattの位置を代入して
             {
-                runMain.setReg(tgtX, new CLVar((long)pos.X));                                         // 変数にその座標をセット
-                runMain.setReg(tgtY, new CLVar((long)pos.Y));
+                runMain.setReg(tgtX, new CLVar(pos.X));                                         // 変数にその座標をセット
+                runMain.setReg(tgtY, new CLVar(pos.Y));
             }
             else
             {
