@@ -270,8 +270,7 @@ namespace ProgrammingBlock {
             } else {
                 // Grid blocks are 4 units smaller than a mesh cell, leaving a gap between
                 // neighbours. Example: mesh 75 gives 71.
-                Vector2 meshSizeMinus4 = Settings.meshSize - new Vector2(4f, 4f);
-                return meshSizeMinus4;
+                return Settings.meshSize - new Vector2(4f, 4f);
             }
         }
 
@@ -284,20 +283,20 @@ namespace ProgrammingBlock {
         public static Vector2 getBlkSizePalet() {
             // Only user level 1 gets palette blocks one size step larger. Sizes outside the listed
             // steps are returned unchanged.
-            if (Settings.userLevel != 1) {
+            if (Settings.userLevel != Settings.CUserLevel_Novice) {
                 return Settings.paletBlkSize;
             }
             
             // 初級者
             switch (Settings.paletBlkSize.x) {
-                case 60f:
-                    return new Vector2(75f, 75f);
-                case 75f:
-                    return new Vector2(90f, 90f);
-                case 90f:
-                    return new Vector2(110f, 110f);
-                case 110f:
-                    return new Vector2(130f, 130f);
+                case Settings.CMeshSizeXS:
+                    return new Vector2(Settings.CMeshSizeS, Settings.CMeshSizeS);
+                case Settings.CMeshSizeS:
+                    return new Vector2(Settings.CMeshSizeM, Settings.CMeshSizeM);
+                case Settings.CMeshSizeM:
+                    return new Vector2(Settings.CMeshSizeL, Settings.CMeshSizeL);
+                case Settings.CMeshSizeL:
+                    return new Vector2(Settings.CMeshSizeXL, Settings.CMeshSizeXL);
                 default:
                     return Settings.paletBlkSize;
             }
@@ -1434,18 +1433,18 @@ namespace ProgrammingBlock {
 
             // margin を満たしてないなら、上に表示するように調整する
             trf.GetWorldCorners(blkCornerArray);
-            float ue = blkCornerArray[0].y - rootCornerArray[0].y;
+            float spaceBelow = blkCornerArray[0].y - rootCornerArray[0].y;
             // The block is lifted to keep that margin, but only by the space still free above it.
             // It never goes past the top of the root.
-            if (margin > 0f && margin > ue) {
-                float adjust = margin - ue;
-                float sita = rootCornerArray[2].y - blkCornerArray[2].y;   // 上はどれだけ余ってる？
+            if (margin > 0f && margin > spaceBelow) {
+                float adjust = margin - spaceBelow;
+                float spaceAbove = rootCornerArray[2].y - blkCornerArray[2].y;   // 上はどれだけ余ってる？
                 float newUp = 0f;
-                if (sita > 0f) {
-                    if (sita > adjust) {
+                if (spaceAbove > 0f) {
+                    if (spaceAbove > adjust) {
                         newUp = adjust;
                     } else {
-                        newUp = sita;
+                        newUp = spaceAbove;
                     }
                     pos.y += newUp;
                     trf.position = pos;
@@ -1463,11 +1462,11 @@ namespace ProgrammingBlock {
             switch (Settings.meshSize.x) {
                 // Smaller meshes get a larger enlargement factor, so edited blocks end up roughly
                 // similar in size. Unlisted sizes use 2.5.
-                case 60f: return 3.5f;
-                case 75f: return 3f;
-                case 90f: return 2.5f;
-                case 110f: return 2.0f;
-                case 130f: return 1.8f;
+                case Settings.CMeshSizeXS: return 3.5f;
+                case Settings.CMeshSizeS: return 3f;
+                case Settings.CMeshSizeM: return 2.5f;
+                case Settings.CMeshSizeL: return 2.0f;
+                case Settings.CMeshSizeXL: return 1.8f;
                 default: return 2.5f;
             }
         }
@@ -1882,19 +1881,19 @@ namespace ProgrammingBlock {
                             // The older tag "Target" is read the same way as "Target1".
                             case "Target":
                                 // 下位バージョンの場合
-                                int tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.tgt1, tgtRegVal);
+                                int regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.tgt1, regVal);
                                 break;
                             case "Target1":
-                                tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.tgt1, tgtRegVal);
+                                regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.tgt1, regVal);
                                 break;
                             case "Target2":
-                                tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.tgt2, tgtRegVal);
+                                regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.tgt2, regVal);
                                 break;
                             case "FromSel1":
                                 // Any value other than "Var" is read as a register.
@@ -1916,17 +1915,17 @@ namespace ProgrammingBlock {
                                 setTxbFromVar(1, reader.getElementValue());
                                 break;
                             case "FromReg1":
-                                tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.fromReg1, tgtRegVal);
+                                regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.fromReg1, regVal);
                                 break;
                             case "FromVar2":
                                 setTxbFromVar(2, reader.getElementValue());
                                 break;
                             case "FromReg2":
-                                tgtRegVal = Convert.ToInt32(reader.getElementValue());
-                                chkRegNum(tgtRegVal);
-                                setBlkDispData(ENBlkBaseDataType.fromReg2, tgtRegVal);
+                                regVal = Convert.ToInt32(reader.getElementValue());
+                                chkRegNum(regVal);
+                                setBlkDispData(ENBlkBaseDataType.fromReg2, regVal);
                                 break;
                             case "Select1":
                                 setBlkDispData(ENBlkBaseDataType.selectUniv, reader.getElementValue());
@@ -1958,7 +1957,7 @@ namespace ProgrammingBlock {
             // A register index read from a file that is beyond the current count raises the
             // register count. This happens before the value is stored.
             if (selIx >= Settings.numRegCur) {
-                main.runMain.setNumRegCur(20, false);
+                main.runMain.setNumRegCur(Settings.CNumRegMax, false);
             }
         }
 
@@ -2161,9 +2160,8 @@ namespace ProgrammingBlock {
 
         private void eventBlk_OnPointerDown(BaseEventData data) {
             var pdata = (PointerEventData)data;
-            float curTime = Time.realtimeSinceStartup;
 
-            timeOnPointerDownLast = curTime;
+            timeOnPointerDownLast = Time.realtimeSinceStartup;
         }
 
         private void eventBlk_OnPointerUp(BaseEventData data) {
