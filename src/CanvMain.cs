@@ -213,7 +213,7 @@ public class CanvMain : MonoBehaviour {
 	    // With no file path set, the title depends on the user level; once a path is known it
 	    // always shows the file name instead.
 	    if (string.IsNullOrEmpty(curFilePath)) {
-			if (Settings.userLevel == 1) {
+			if (Settings.userLevel == Settings.CUserLevel_Novice) {
 				txtCanvMainTitle.text = CommonSub.getResourceString("Str_CanvMain_Title_Novice");
 			} else {
 				txtCanvMainTitle.text = CommonSub.getResourceString("Str_CanvMain_Title");
