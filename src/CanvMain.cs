@@ -419,8 +419,7 @@ public class CanvMain : MonoBehaviour {
 
 	public void refreshCurBlkUserMngHeader() {
 	
-		BlkUserMng curBlkUserMng = getCurBlkUserMng();
-		panelMain.panelProgTitle.showBlkUserInfo(curBlkUserMng);
+		panelMain.panelProgTitle.showBlkUserInfo(getCurBlkUserMng());
 				
 	}
 
