@@ -287,8 +287,7 @@ namespace ProgrammingBlock
 		public static Vector2 convMCPosFLBToOwnPos(Transform ownTF, Vector2 mcPos)
 		{
 			// The result is relative to ownTF, with both points measured in MC units.
-			Vector2 getMCPos = mcPos - convWorldPosToMCPosFLB(ownTF.position);
-			return getMCPos;
+			return mcPos - convWorldPosToMCPosFLB(ownTF.position);
 		}
 
 		/// <summary>
