@@ -95,17 +95,17 @@ namespace ProgrammingBlock
 				rcDlg.anchorMax =anchorMax_init;
 			}
 			else{
-				Vector2 pos1;
-				pos1.x = 0.02f;
-				Vector2 pos2;
-				pos2.x = 0.98f;
+				Vector2 anchorMin;
+				anchorMin.x = 0.02f;
+				Vector2 anchorMax;
+				anchorMax.x = 0.98f;
 				float height =anchorMax_init.y - anchorMin_init.y;
 				// In landscape the panel spans 2%..98% across and 70% of its original height
 				// around the middle; for example a height of 0.6 gives y from 0.29 to 0.71.
-				pos1.y = 0.5f - height *0.7f/2;
-				pos2.y = 0.5f + height *0.7f/2;
-				rcDlg.anchorMin =pos1;
-				rcDlg.anchorMax =pos2;
+				anchorMin.y = 0.5f - height *0.7f/2;
+				anchorMax.y = 0.5f + height *0.7f/2;
+				rcDlg.anchorMin =anchorMin;
+				rcDlg.anchorMax =anchorMax;
 			}
 		}
 
