@@ -133,11 +133,11 @@ namespace ProgrammingBlock
 			string[] fullPathFiles =Directory.GetFiles( folder);
 			// 拡張子でのフィルタ
 			List<string> listShowFiles =new List<string>();			// ファイルの拡張子を外した部分
-			foreach( string pathName1 in fullPathFiles){
+			foreach( string pathName in fullPathFiles){
 				// The comparison is exact, so a file with the extension in other letter case is
 				// not listed.
-				if( Path.GetExtension( pathName1) != this.fileExtension)	continue;
-				listShowFiles.Add( Path.GetFileNameWithoutExtension( pathName1));
+				if( Path.GetExtension( pathName) != this.fileExtension)	continue;
+				listShowFiles.Add( Path.GetFileNameWithoutExtension( pathName));
 			}
 			
 			// ソート
