@@ -259,8 +259,7 @@ namespace ProgrammingBlock
 
 			flgFileItemDragStart =true;
 			PointerEventData ptData =(PointerEventData)data;
-			Vector2 posPointer =CommonSub.convWorldPosToMainCanvasPosFLB( this.transform, ptData.position);
-			posFileItemDragStart =posPointer;
+			posFileItemDragStart =CommonSub.convWorldPosToMainCanvasPosFLB( this.transform, ptData.position);
 			dragStartVerticalPosY =scrFileList.verticalNormalizedPosition;
 		}
 		void eventFileItem_Drag( UnityEngine.EventSystems.BaseEventData data){
