@@ -131,11 +131,11 @@ namespace ProgrammingBlock
         // 詳細スクロール位置を設定する。高さが足りなければ足りるようにする
         CommonUnity.setCompActive(this.txtDetailTitle, true);
         CommonUnity.setCompActive(this.scrDetail, true);
-        RectTransform rtf1 = this.scrMessage.GetComponent<RectTransform>();
-        RectTransform rtf2 = this.txtDetailTitle.GetComponent<RectTransform>();
+        RectTransform rtfMessage = this.scrMessage.GetComponent<RectTransform>();
+        RectTransform rtfDetailTitle = this.txtDetailTitle.GetComponent<RectTransform>();
         // The message scroll's bottom is set just above the detail title, so the message area
         // shrinks to make room for the detail.
-        CommonUnity.setRTFAnchors(rtf1, null, null, null, rtf2.anchorMax.y + 0.01f);
+        CommonUnity.setRTFAnchors(rtfMessage, null, null, null, rtfDetailTitle.anchorMax.y + 0.01f);
       }
       // Any other button value leaves every button active as laid out in the prefab.
       switch(this.buttons){
