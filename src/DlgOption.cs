@@ -375,15 +375,15 @@ namespace ProgrammingBlock
 
       // 言語が変わったら再起動を促すメッセージを出す
       if(langOld != Settings.getLanguage()){
-        string id;
+        string msg;
         if(CommonUnity.isPlatformWebGL()){
-          id = CommonBlk.convMsgIDToString("S3002_LangChangedWebGL");
+          msg = CommonBlk.convMsgIDToString("S3002_LangChangedWebGL");
         }else{
-          id = CommonBlk.convMsgIDToString("S3001_LangChanged");
+          msg = CommonBlk.convMsgIDToString("S3001_LangChanged");
         }
         // The authorisation check waits until the restart message is dismissed, so the two dialogs
         // never overlap.
-        CommonBlk.subMessage(id, delegate (ENDialogResult reeult){
+        CommonBlk.subMessage(msg, delegate (ENDialogResult reeult){
           this.checkToioAuthorization();
         });
       }else{
