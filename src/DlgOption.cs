@@ -167,25 +167,25 @@ namespace ProgrammingBlock
       this.initMeshNumDropdown(this.drpMeshNumY, this.CMeshNumMin.Y, this.CMeshNumMax.Y, Settings.meshNumRegu.Y);
       // Only the sizes 60, 75, 90, 110 and 130 match a toggle; any other stored size leaves none
       // of them on.
-      this.tglMeshSizeXS.SetIsOnWithoutNotify(Settings.meshSize.x == 60);
-      this.tglMeshSizeS.SetIsOnWithoutNotify(Settings.meshSize.x == 75);
-      this.tglMeshSizeM.SetIsOnWithoutNotify(Settings.meshSize.x == 90);
-      this.tglMeshSizeL.SetIsOnWithoutNotify(Settings.meshSize.x == 110);
-      this.tglMeshSizeXL.SetIsOnWithoutNotify(Settings.meshSize.x == 130);
+      this.tglMeshSizeXS.SetIsOnWithoutNotify(Settings.meshSize.x == Settings.CMeshSizeXS);
+      this.tglMeshSizeS.SetIsOnWithoutNotify(Settings.meshSize.x == Settings.CMeshSizeS);
+      this.tglMeshSizeM.SetIsOnWithoutNotify(Settings.meshSize.x == Settings.CMeshSizeM);
+      this.tglMeshSizeL.SetIsOnWithoutNotify(Settings.meshSize.x == Settings.CMeshSizeL);
+      this.tglMeshSizeXL.SetIsOnWithoutNotify(Settings.meshSize.x == Settings.CMeshSizeXL);
 
-      this.tglPaletBlkSizeXS.SetIsOnWithoutNotify(Settings.paletBlkSize.x == 60);
-      this.tglPaletBlkSizeS.SetIsOnWithoutNotify(Settings.paletBlkSize.x == 75);
-      this.tglPaletBlkSizeM.SetIsOnWithoutNotify(Settings.paletBlkSize.x == 90);
-      this.tglPaletBlkSizeL.SetIsOnWithoutNotify(Settings.paletBlkSize.x == 110);
-      this.tglPaletBlkSizeXL.SetIsOnWithoutNotify(Settings.paletBlkSize.x == 130);
+      this.tglPaletBlkSizeXS.SetIsOnWithoutNotify(Settings.paletBlkSize.x == Settings.CMeshSizeXS);
+      this.tglPaletBlkSizeS.SetIsOnWithoutNotify(Settings.paletBlkSize.x == Settings.CMeshSizeS);
+      this.tglPaletBlkSizeM.SetIsOnWithoutNotify(Settings.paletBlkSize.x == Settings.CMeshSizeM);
+      this.tglPaletBlkSizeL.SetIsOnWithoutNotify(Settings.paletBlkSize.x == Settings.CMeshSizeL);
+      this.tglPaletBlkSizeXL.SetIsOnWithoutNotify(Settings.paletBlkSize.x == Settings.CMeshSizeXL);
 
-      this.tglUserLevelNovice.SetIsOnWithoutNotify(Settings.userLevel == 1);
-      this.tglUserLevelAdvanced.SetIsOnWithoutNotify(Settings.userLevel == 2);
-      this.tglUserLevelAdvanced.SetIsOnWithoutNotify(Settings.userLevel == 2);
+      this.tglUserLevelNovice.SetIsOnWithoutNotify(Settings.userLevel == Settings.CUserLevel_Novice);
+      this.tglUserLevelAdvanced.SetIsOnWithoutNotify(Settings.userLevel == Settings.CUserLevel_Advanced);
+      this.tglUserLevelAdvanced.SetIsOnWithoutNotify(Settings.userLevel == Settings.CUserLevel_Advanced);
       this.tglUseToioBlocks.SetIsOnWithoutNotify(Settings.flgUseToioBlocks);
       this.tglPaletHide.SetIsOnWithoutNotify(Settings.flgPaletHide);
-      this.tglNumRegDef.SetIsOnWithoutNotify(Settings.numRegRegu == 10);
-      this.tglNumRegMax.SetIsOnWithoutNotify(Settings.numRegRegu == 20);
+      this.tglNumRegDef.SetIsOnWithoutNotify(Settings.numRegRegu == Settings.CNumRegDef);
+      this.tglNumRegMax.SetIsOnWithoutNotify(Settings.numRegRegu == Settings.CNumRegMax);
       this.tglRegCmtUseDefault.SetIsOnWithoutNotify(Settings.flgRegCmtUseDefault);
 
       // 言語設定
@@ -256,18 +256,18 @@ namespace ProgrammingBlock
       this.initMeshNumDropdown(this.drpMeshNumY, this.CMeshNumMin.Y, this.CMeshNumMax.Y, Settings.CMeshNumDefault.Y);
 
       // メッシュのサイズラジオボタン
-      this.tglMeshSizeXS.SetIsOnWithoutNotify(Settings.meshSizeDefault == 60);
-      this.tglMeshSizeS.SetIsOnWithoutNotify(Settings.meshSizeDefault == 75);
-      this.tglMeshSizeM.SetIsOnWithoutNotify(Settings.meshSizeDefault == 90);
-      this.tglMeshSizeL.SetIsOnWithoutNotify(Settings.meshSizeDefault == 110);
-      this.tglMeshSizeXL.SetIsOnWithoutNotify(Settings.meshSizeDefault == 130);
+      this.tglMeshSizeXS.SetIsOnWithoutNotify(Settings.meshSizeDefault == Settings.CMeshSizeXS);
+      this.tglMeshSizeS.SetIsOnWithoutNotify(Settings.meshSizeDefault == Settings.CMeshSizeS);
+      this.tglMeshSizeM.SetIsOnWithoutNotify(Settings.meshSizeDefault == Settings.CMeshSizeM);
+      this.tglMeshSizeL.SetIsOnWithoutNotify(Settings.meshSizeDefault == Settings.CMeshSizeL);
+      this.tglMeshSizeXL.SetIsOnWithoutNotify(Settings.meshSizeDefault == Settings.CMeshSizeXL);
 
       // ブロックサイズ
-      this.tglPaletBlkSizeXS.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == 60);
-      this.tglPaletBlkSizeS.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == 75);
-      this.tglPaletBlkSizeM.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == 90);
-      this.tglPaletBlkSizeL.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == 110);
-      this.tglPaletBlkSizeXL.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == 130);
+      this.tglPaletBlkSizeXS.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == Settings.CMeshSizeXS);
+      this.tglPaletBlkSizeS.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == Settings.CMeshSizeS);
+      this.tglPaletBlkSizeM.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == Settings.CMeshSizeM);
+      this.tglPaletBlkSizeL.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == Settings.CMeshSizeL);
+      this.tglPaletBlkSizeXL.SetIsOnWithoutNotify(Settings.paletBlkSizeDefault == Settings.CMeshSizeXL);
 
       // ユーザレベル
       this.tglUserLevelNovice.SetIsOnWithoutNotify(true);
@@ -304,34 +304,34 @@ namespace ProgrammingBlock
       Settings.meshNumRegu.Y = System.Convert.ToInt32(this.drpMeshNumY.captionText.text);
 
       // メッシュのサイズ
-      float size = 90;
-      if(this.tglMeshSizeXS.isOn) size = 60;
-      if(this.tglMeshSizeS.isOn) size = 75;
-      if(this.tglMeshSizeM.isOn) size = 90;
-      if(this.tglMeshSizeL.isOn) size = 110;
-      if(this.tglMeshSizeXL.isOn) size = 130;
+      float size = Settings.CMeshSizeM;
+      if(this.tglMeshSizeXS.isOn) size = Settings.CMeshSizeXS;
+      if(this.tglMeshSizeS.isOn) size = Settings.CMeshSizeS;
+      if(this.tglMeshSizeM.isOn) size = Settings.CMeshSizeM;
+      if(this.tglMeshSizeL.isOn) size = Settings.CMeshSizeL;
+      if(this.tglMeshSizeXL.isOn) size = Settings.CMeshSizeXL;
       Settings.meshSize = new UnityEngine.Vector2(size, size);
 
       // ブロックサイズ
       var paletBlkSizeOld = Settings.paletBlkSize;
-      size = 90;
-      if(this.tglPaletBlkSizeXS.isOn) size = 60;
-      if(this.tglPaletBlkSizeS.isOn) size = 75;
-      if(this.tglPaletBlkSizeM.isOn) size = 90;
-      if(this.tglPaletBlkSizeL.isOn) size = 110;
-      if(this.tglPaletBlkSizeXL.isOn) size = 130;
+      size = Settings.CMeshSizeM;
+      if(this.tglPaletBlkSizeXS.isOn) size = Settings.CMeshSizeXS;
+      if(this.tglPaletBlkSizeS.isOn) size = Settings.CMeshSizeS;
+      if(this.tglPaletBlkSizeM.isOn) size = Settings.CMeshSizeM;
+      if(this.tglPaletBlkSizeL.isOn) size = Settings.CMeshSizeL;
+      if(this.tglPaletBlkSizeXL.isOn) size = Settings.CMeshSizeXL;
       Settings.paletBlkSize = new UnityEngine.Vector2(size, size);
 
       // ユーザレベル
       userLevelOld = Settings.userLevel;
       // If neither level toggle is on, the previous level is kept; the same holds for the register
       // count toggles.
-      if(this.tglUserLevelNovice.isOn) Settings.userLevel = 1;
-      if(this.tglUserLevelAdvanced.isOn) Settings.userLevel = 2;
+      if(this.tglUserLevelNovice.isOn) Settings.userLevel = Settings.CUserLevel_Novice;
+      if(this.tglUserLevelAdvanced.isOn) Settings.userLevel = Settings.CUserLevel_Advanced;
 
       // プログラム再生レジスタ数
-      if(this.tglNumRegDef.isOn) Settings.numRegRegu = 10;
-      if(this.tglNumRegMax.isOn) Settings.numRegRegu = 20;
+      if(this.tglNumRegDef.isOn) Settings.numRegRegu = Settings.CNumRegDef;
+      if(this.tglNumRegMax.isOn) Settings.numRegRegu = Settings.CNumRegMax;
       Settings.flgRegCmtUseDefault = this.tglRegCmtUseDefault.isOn;
       paletHideOld = Settings.flgPaletHide;
       Settings.flgPaletHide = this.tglPaletHide.isOn;
