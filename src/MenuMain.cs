@@ -101,10 +101,10 @@ namespace ProgrammingBlock {
             Text textBtnOption = CommonUnity.getButtonText( this.getBtnByName( "btnMnuOption"));
             // Only levels 1 and 2 change the caption; any other value leaves the previous text.
             switch ( Settings.userLevel) {
-            case 1:
+            case Settings.CUserLevel_Novice:
                 textBtnOption.text = CommonSub.getResourceString( "MenuMain_BtnMnuOptionNovice");
                 break;
-            case 2:
+            case Settings.CUserLevel_Advanced:
                 textBtnOption.text = CommonSub.getResourceString( "MenuMain_BtnMnuOption");
                 break;
             }
@@ -121,7 +121,7 @@ namespace ProgrammingBlock {
         }
         private void changeUserLavelAdvancedCallback() {
             // The new level is written to settings before the screen is updated for it.
-            Settings.userLevel = 2;
+            Settings.userLevel = Settings.CUserLevel_Advanced;
             main.regMain.writeSettings();
             main.changeUserLevel();
         }
@@ -319,7 +319,7 @@ namespace ProgrammingBlock {
             this.main.clearDisp( false, false, false, false, false);
             // Level 2 opens the options directly; lower levels are first offered the switch to
             // advanced.
-            if( Settings.userLevel == 2) {
+            if( Settings.userLevel == Settings.CUserLevel_Advanced) {
                 // ユーザレベル2（上級者）ダイヤログは直接呼出
                 DlgOption.dlgShow();
             } else {
