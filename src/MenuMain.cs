@@ -349,8 +349,7 @@ namespace ProgrammingBlock {
         /// </summary>
         private void debugPlayVideo() {
             VideoPlayer vp = CommonUnity.getCompDecendant<VideoPlayer>( this.main.gameObject, "rimVideoPlay");
-            VideoClip clip = Resources.Load<VideoClip>("Video/Triangle");
-            vp.clip = clip;
+            vp.clip = Resources.Load<VideoClip>("Video/Triangle");
             vp.Play();
         }
 
@@ -403,8 +402,7 @@ namespace ProgrammingBlock {
             }
             this.flgBtnDragStart = true;
             // Both drag points are converted the same way, so only their Y difference matters.
-            Vector2 pos = CommonBlk.convWorldPosToMCPosFLB( ((PointerEventData)data).position);
-            this.posBtnDragStart = pos;
+            this.posBtnDragStart = CommonBlk.convWorldPosToMCPosFLB( ((PointerEventData)data).position);
             this.dragStartVerticalPosY = this.scrollRect.verticalNormalizedPosition;
         }
         //---------------------------------------------------------------------
@@ -446,9 +444,8 @@ namespace ProgrammingBlock {
             var rtfViewport = this.goViewport.GetComponent<RectTransform>();
 
             // スクロール可能距離
-            var scrollPixels = this.goContent.GetComponent<RectTransform>().rect.height 
-                             - rtfViewport.rect.height;
-            return scrollPixels;
+            return this.goContent.GetComponent<RectTransform>().rect.height 
+                   - rtfViewport.rect.height;
         }
         //---------------------------------------------------------------------
         /// <summary>
