@@ -47,8 +47,7 @@ namespace ProgrammingBlock {
                     CommonSub.getResourceString("Str_DlgVideo_VideoWebFile");
                 CommonSub.debugPrint1(vdoPlayer.url);
             } else {
-                VideoClip clip = CommonSub.loadResourceVideo("Video/Triangle", Settings.getLanguage());
-                vdoPlayer.clip = clip;            
+                vdoPlayer.clip = CommonSub.loadResourceVideo("Video/Triangle", Settings.getLanguage());
             }
             vdoPlayer.Play();
         }
