@@ -176,9 +176,7 @@ namespace ProgrammingBlock
 		{
 			// Needs an AudioSource on the main canvas. Without one, audio is null and this throws.
 			AudioSource audio = CanvMain.getCanvMain().GetComponent<AudioSource>();
-			AudioClip clip = CommonSub.loadResourceAudio("ping");
-
-			audio.clip = clip;
+			audio.clip = CommonSub.loadResourceAudio("ping");
 			audio.Play();
 		}
 
