@@ -145,8 +145,7 @@ namespace ProgrammingBlock
 				string key = getValueListKey( name, ix);
 				if( PlayerPrefs.HasKey( key) ==false)
 					break;
-				string value = PlayerPrefs.GetString( key, "");
-				listStr.Add( value);
+				listStr.Add( PlayerPrefs.GetString( key, ""));
 			}
 			return listStr;
 		}
