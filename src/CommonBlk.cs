@@ -176,9 +176,7 @@ namespace ProgrammingBlock
 		{
 			// Needs an AudioSource on the main canvas. Without one, audio is null and this throws.
 			AudioSource audio = CanvMain.getCanvMain().GetComponent<AudioSource>();
-			AudioClip clip = CommonSub.loadResourceAudio("ping");
-
-			audio.clip = clip;
+			audio.clip = CommonSub.loadResourceAudio("ping");
 			audio.Play();
 		}
 
@@ -287,8 +285,7 @@ namespace ProgrammingBlock
 		public static Vector2 convMCPosFLBToOwnPos(Transform ownTF, Vector2 mcPos)
 		{
 			// The result is relative to ownTF, with both points measured in MC units.
-			Vector2 getMCPos = mcPos - convWorldPosToMCPosFLB(ownTF.position);
-			return getMCPos;
+			return mcPos - convWorldPosToMCPosFLB(ownTF.position);
 		}
 
 		/// <summary>

@@ -101,10 +101,10 @@ namespace ProgrammingBlock {
             Text textBtnOption = CommonUnity.getButtonText( this.getBtnByName( "btnMnuOption"));
             // Only levels 1 and 2 change the caption; any other value leaves the previous text.
             switch ( Settings.userLevel) {
-            case 1:
+            case Settings.CUserLevel_Novice:
                 textBtnOption.text = CommonSub.getResourceString( "MenuMain_BtnMnuOptionNovice");
                 break;
-            case 2:
+            case Settings.CUserLevel_Advanced:
                 textBtnOption.text = CommonSub.getResourceString( "MenuMain_BtnMnuOption");
                 break;
             }
@@ -121,7 +121,7 @@ namespace ProgrammingBlock {
         }
         private void changeUserLavelAdvancedCallback() {
             // The new level is written to settings before the screen is updated for it.
-            Settings.userLevel = 2;
+            Settings.userLevel = Settings.CUserLevel_Advanced;
             main.regMain.writeSettings();
             main.changeUserLevel();
         }
@@ -319,7 +319,7 @@ namespace ProgrammingBlock {
             this.main.clearDisp( false, false, false, false, false);
             // Level 2 opens the options directly; lower levels are first offered the switch to
             // advanced.
-            if( Settings.userLevel == 2) {
+            if( Settings.userLevel == Settings.CUserLevel_Advanced) {
                 // ユーザレベル2（上級者）ダイヤログは直接呼出
                 DlgOption.dlgShow();
             } else {
@@ -349,8 +349,7 @@ namespace ProgrammingBlock {
         /// </summary>
         private void debugPlayVideo() {
             VideoPlayer vp = CommonUnity.getCompDecendant<VideoPlayer>( this.main.gameObject, "rimVideoPlay");
-            VideoClip clip = Resources.Load<VideoClip>("Video/Triangle");
-            vp.clip = clip;
+            vp.clip = Resources.Load<VideoClip>("Video/Triangle");
             vp.Play();
         }
 
@@ -403,8 +402,7 @@ namespace ProgrammingBlock {
             }
             this.flgBtnDragStart = true;
             // Both drag points are converted the same way, so only their Y difference matters.
-            Vector2 pos = CommonBlk.convWorldPosToMCPosFLB( ((PointerEventData)data).position);
-            this.posBtnDragStart = pos;
+            this.posBtnDragStart = CommonBlk.convWorldPosToMCPosFLB( ((PointerEventData)data).position);
             this.dragStartVerticalPosY = this.scrollRect.verticalNormalizedPosition;
         }
         //---------------------------------------------------------------------
@@ -446,9 +444,8 @@ namespace ProgrammingBlock {
             var rtfViewport = this.goViewport.GetComponent<RectTransform>();
 
             // スクロール可能距離
-            var scrollPixels = this.goContent.GetComponent<RectTransform>().rect.height 
-                             - rtfViewport.rect.height;
-            return scrollPixels;
+            return this.goContent.GetComponent<RectTransform>().rect.height 
+                   - rtfViewport.rect.height;
         }
         //---------------------------------------------------------------------
         /// <summary>
