@@ -307,14 +307,14 @@ namespace ProgrammingBlock
 
         public BlkBase getRunFirst()
         {
-            // The outer loop bound uses X and the inner Y, with the point built as (y, x); a
+            // The outer loop bound uses X and the inner Y, with the point built as (x, y); a
             // change to one side must keep all three consistent.
             Point mesh = mng.getPanelBlks().getMeshNum();
-            for (int y = 0; y < mesh.X; y++)
+            for (int x = 0; x < mesh.X; x++)
             {
-                for (int x = 0; x < mesh.Y; x++)
+                for (int y = 0; y < mesh.Y; y++)
                 {
-                    BlkBase blk = mng.getPanelBlks().getBlkByMesh(new Point(y, x));
+                    BlkBase blk = mng.getPanelBlks().getBlkByMesh(new Point(x, y));
                     if (blk != null)
                     {
                         return blk;
