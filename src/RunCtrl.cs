@@ -384,16 +384,12 @@ namespace ProgrammingBlock
         /// </summary>
         public void setBlkInfo(BlkBase blk, string str)
         {
-            STBlkRunInfo info = new STBlkRunInfo(str, 0);
-
-            setBlkInfo(blk, info);
+            setBlkInfo(blk, new STBlkRunInfo(str, 0));
         }
 
         public void setBlkInfo(BlkBase blk, string str, long num)
         {
-            STBlkRunInfo info = new STBlkRunInfo(str, num);
-
-            setBlkInfo(blk, info);
+            setBlkInfo(blk, new STBlkRunInfo(str, num));
         }
 
         private STBlkRunInfo getBlkInfo(BlkBase blk)
