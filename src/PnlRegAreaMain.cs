@@ -143,7 +143,7 @@ namespace ProgrammingBlock
                 return Mathf.CeilToInt((float)Settings.numRegCur / col);
             }
             //５ ～ 1列になるまで、繰り返し
-            int resultCol = (int)maxCol;
+            int resultCol = maxCol;
             // Tries fewer columns starting from maxCol-1, keeping each one while the taller rows
             // still fit in height; stops at the first that overflows.
             for (int col = maxCol - 1; col > 0; col--)
