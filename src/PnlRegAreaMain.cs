@@ -48,7 +48,7 @@ namespace ProgrammingBlock
 
             // All 20 items are created once; redrawPnlRegItems only activates the first
             // Settings.numRegCur and hides the rest.
-            for (int index = 0; index < 20; index++)
+            for (int index = 0; index < Settings.CNumRegMax; index++)
             {
                 PnlRegItem item = createPrefab("pnlRegItem", pnlRegArea.transform, "pnlRegItem" + index.ToString()).GetComponent<PnlRegItem>();
                 item.initItem(this, index);
@@ -104,7 +104,7 @@ namespace ProgrammingBlock
             regItemSize.x = (regAreaSize.x - (CRegItemMargin_Left + CRegItemMargin_Right + CRegItemMargin_X * (colRow.X - 1))) / colRow.X;
             regItemSize.y = (regAreaSize.y - (CRegItemMargin_Top + CRegItemMargin_Bottom + CRegItemMargin_Y * (colRow.Y - 1))) / colRow.Y;
             Vector2 ownSize = listRegItem[0].getSizeOwn();
-            for (int index = 0; index < 20; index++)
+            for (int index = 0; index < Settings.CNumRegMax; index++)
             {
                 PnlRegItem item = listRegItem[index];
                 if (index < Settings.numRegCur)
