@@ -1650,7 +1650,7 @@ namespace ProgrammingBlock
 
             public int count
             {
-                get { return 20; }
+                get { return Settings.CNumRegMax; }
             }
 
             public CLVar this[int i]
