@@ -136,7 +136,7 @@ namespace ProgrammingBlock
             if (CommonSub.getScreenOrientation() == ENScreenOrientation.landscape)
             {
                 // 横画面
-                if (Settings.userLevel == 1)
+                if (Settings.userLevel == Settings.CUserLevel_Novice)
                 {
                     GridLayUtil.layoutItems(this, lay_l, lay_nl_Items);
                 }
@@ -155,7 +155,7 @@ namespace ProgrammingBlock
             else
             {
                 // 縦画面
-                if (Settings.userLevel == 1)
+                if (Settings.userLevel == Settings.CUserLevel_Novice)
                 {
                     GridLayUtil.layoutItems(this, lay_p, lay_np_Items);
                 }
