@@ -101,7 +101,7 @@ namespace ProgrammingBlock
 
         public void changeUserLevel()
         {
-            bool flgAdvanced = (Settings.userLevel == 2);
+            bool flgAdvanced = (Settings.userLevel == Settings.CUserLevel_Advanced);
 
             // 上級者を覗いて、停止と自動動作を隠す
             CommonUnity.setCompActive(pnlRowRunPause, flgAdvanced);
