@@ -122,7 +122,7 @@ namespace ProgrammingBlock {
 
             // A mat ID of -1 means no mat is used; the preview and all labels are hidden and no
             // sizing is done.
-            bool flgShow = matt.mattID != -1;
+            bool flgShow = matt.mattID != ToioMatt.CToioMattID_NotSet;
             CommonUnity.setCompActive(pnlPlayMattImage, flgShow);
             CommonUnity.setCompActive(imgPlayMattAxis, flgShow);
             CommonUnity.setCompActive(txtAxisX, flgShow);
