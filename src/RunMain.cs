@@ -150,7 +150,7 @@ namespace ProgrammingBlock
 
             if (main.getListBlkUserMng().chkExistToioMattBlock())
             {
-                if (Settings.curToioMattID == -1)
+                if (Settings.curToioMattID == ToioMatt.CToioMattID_NotSet)
                 {
                     CommonBlk.subMessage("R1017_ToioMattNotSet");
                     return;
