@@ -1582,15 +1582,15 @@ namespace ProgrammingBlock
         {
             // value=6以下は、そのまま runWait に
             // value=7以上は、value * (value - 6) に
-            float tmp = sldRunSpeed.value;
+            float sliderValue = sldRunSpeed.value;
 
-            if (tmp > 6)
+            if (sliderValue > 6)
             {
-                Settings.runWait = tmp * (tmp - 6);
+                Settings.runWait = sliderValue * (sliderValue - 6);
             }
             else
             {
-                Settings.runWait = tmp;
+                Settings.runWait = sliderValue;
             }
         }
 
