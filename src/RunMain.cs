@@ -1331,18 +1331,18 @@ namespace ProgrammingBlock
         public void setToioMattMove(CLVar var)
         {
             ToioMain.CLToioPosAngle posAngle = main.toioMain.getToioPosAngle();
-            Point curPosReal = posAngle.getPosVirtual();
-            int curAngleReal = posAngle.getAngleVirtual();
+            Point curPosVirtual = posAngle.getPosVirtual();
+            int curAngleVirtual = posAngle.getAngleVirtual();
 
 
-            Point newPosReal;
-            newPosReal = default(Point);
-            double dblAngle = convAngleRad(curAngleReal);
-            newPosReal.X = (int)(curPosReal.X + Math.Cos(dblAngle) * var.ToDouble());
-            newPosReal.Y = (int)(curPosReal.Y + Math.Sin(dblAngle) * var.ToDouble());
+            Point newPosVirtual;
+            newPosVirtual = default(Point);
+            double dblAngle = convAngleRad(curAngleVirtual);
+            newPosVirtual.X = (int)(curPosVirtual.X + Math.Cos(dblAngle) * var.ToDouble());
+            newPosVirtual.Y = (int)(curPosVirtual.Y + Math.Sin(dblAngle) * var.ToDouble());
 
-            Point posVirtual = main.toioMain.toioMattList.convMattCoordVirtualToReal(newPosReal);
-            main.toioMain.moveToioMattTo(posVirtual.X, posVirtual.Y, 0, ENToioMattMoveAngleType.same, ENToioMattMoveRotateType.rotatingMove);
+            Point newPosReal = main.toioMain.toioMattList.convMattCoordVirtualToReal(newPosVirtual);
+            main.toioMain.moveToioMattTo(newPosReal.X, newPosReal.Y, 0, ENToioMattMoveAngleType.same, ENToioMattMoveRotateType.rotatingMove);
         }
         public bool checkToioMattMoveEnd()
         {
