@@ -236,13 +236,13 @@ namespace ProgrammingBlock
                 {
                     if (getViewUpdate() == false)
                     {
-                        float mills = Time.realtimeSinceStartup;
+                        float timeBatchStart = Time.realtimeSinceStartup;
 
                         // Runs blocks back to back for at most about 20 ms of real time or 100000
                         // steps per frame, then yields so the UI still responds and a pause or
                         // stop request can be seen.
                         for (int cntAllLoop = 0;
-                            (Time.realtimeSinceStartup - mills < 0.02f)
+                            (Time.realtimeSinceStartup - timeBatchStart < 0.02f)
                             && (cntAllLoop < 100000)
                             && (this.getRunningStatus() == ENRunningStatus.running);
                             cntAllLoop++)
