@@ -801,8 +801,7 @@ namespace ProgrammingBlock
 
         public bool checkArrowPressed(ENArrowKeyboardKey key)
         {
-            var keyboard = main.pnlArrowKeyboard;
-            return keyboard.checkArrowPressed(key);
+            return main.pnlArrowKeyboard.checkArrowPressed(key);
         }
 
         // ---------- 画面反映・ビューのアップデート
@@ -957,8 +956,7 @@ namespace ProgrammingBlock
         /// </summary>
         public CLVar getReg(int varIndex)
         {
-            CLVar var = new CLVar(regs[varIndex]);
-            return var;
+            return new CLVar(regs[varIndex]);
         }
 
         public void calcAdd(int varIndex, CLVar var1, CLVar var2)
@@ -1225,9 +1223,7 @@ namespace ProgrammingBlock
         /// </summary>
         private double convAngleRad(double dblAngle)
         {
-            double dblRad = (90.0 - dblAngle) * Math.PI / 180.0;
-
-            return dblRad;
+            return (90.0 - dblAngle) * Math.PI / 180.0;
         }
 
 
