@@ -1127,7 +1127,7 @@ namespace ProgrammingBlock
             }
 
             randVal = random.Next(minVal, maxVal + 1);
-            setReg(varIndex, new CLVar((long)randVal));
+            setReg(varIndex, new CLVar(randVal));
         }
 
         // ----------- TTL
