@@ -1403,10 +1403,10 @@ namespace ProgrammingBlock
             {
                 playingSoundId = soundId;
                 int oct = soundId / 12;
-                int num = soundId % 12;
+                int noteInOctave = soundId % 12;
 
                 AudioClip clip = CommonSub.loadResourceAudio("Audio/octave/" + (oct * 12 + 9).ToString());
-                src.pitch = (float)Math.Pow(2.0, (num - 9.0) / 12.0);
+                src.pitch = (float)Math.Pow(2.0, (noteInOctave - 9.0) / 12.0);
                 src.clip = clip;
             }
             src.mute = false;
