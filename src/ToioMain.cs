@@ -431,12 +431,12 @@ namespace ProgrammingBlock
                 case ToioMatt.CToioMattID_Picotons_Autoplay:
                 case ToioMatt.CToioMattID_Gezenroid:
                     mat.matType = Mat.MatType.Custom;
-                    ToioMatt stage = main.toioMain.toioMattList.getMattByID( Settings.curToioMattID );
-                    mat.xMin = stage.left;
-                    mat.xMax = stage.right;
+                    ToioMatt matt = main.toioMain.toioMattList.getMattByID( Settings.curToioMattID );
+                    mat.xMin = matt.left;
+                    mat.xMax = matt.right;
                     // Matt top maps to yMin and bottom to yMax because matt Y grows downward.
-                    mat.yMin = stage.top;
-                    mat.yMax = stage.bottom;
+                    mat.yMin = matt.top;
+                    mat.yMax = matt.bottom;
                     break;
 
                 default:
