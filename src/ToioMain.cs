@@ -244,12 +244,12 @@ namespace ProgrammingBlock
         public bool getMotionCollisionStatus()
         {
             // toioからセンサデータを受信
-            bool flg = cube.isCollisionDetected;
+            bool flgCollision = cube.isCollisionDetected;
             // Requests a fresh sensor reading after the flag is read, so the value returned is the
             // last one received, not the newly requested one.
             cube.RequestSensor(Cube.ORDER_TYPE.Strong);
 
-            return flg;
+            return flgCollision;
         }
 
         /// <summary>
