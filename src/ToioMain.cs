@@ -609,8 +609,7 @@ namespace ProgrammingBlock
             }
 
             var connecter = new CubeConnecter(ConnectType.Auto);
-            var task = connecter.Connect(peripheral);
-            var connected = await task;
+            var connected = await connecter.Connect(peripheral);
             // A cancel or timeout during the connect step releases the late cube instead of keeping it.
             if (toioConnectStatus != ENToioConnectStatus.connecting)
             {
