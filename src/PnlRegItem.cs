@@ -111,9 +111,8 @@ namespace ProgrammingBlock
 		public void dispRegValue(bool show)
 		{
 			if(show){
-				var reg = main.runMain.getReg(regNo);
 				// SetTextWithoutNotify keeps the refresh from firing the input's change events.
-				inpReg.SetTextWithoutNotify(reg.ToString());
+				inpReg.SetTextWithoutNotify(main.runMain.getReg(regNo).ToString());
 			}
 			else{
 				inpReg.SetTextWithoutNotify("");
@@ -125,8 +124,7 @@ namespace ProgrammingBlock
 		{
 			// Indexed directly by regNo, so the comment list must have an entry at every register
 			// number, up to 50.
-			var cmt = main.getListBlkUserMng().getRegCmts()[regNo];
-			inpComment.SetTextWithoutNotify(cmt);
+			inpComment.SetTextWithoutNotify(main.getListBlkUserMng().getRegCmts()[regNo]);
 		}
 
 		/****************************************************************************************/
