@@ -122,8 +122,7 @@ namespace ProgrammingBlock
         /// </summary>
         private void checkResize()
         {
-            RectTransform rtfThis = GetComponent<RectTransform>();
-            Vector2 v2 = rtfThis.rect.size;
+            Vector2 v2 = GetComponent<RectTransform>().rect.size;
             if (lastRTFSize != v2)
             {
                 lastRTFSize = v2;
