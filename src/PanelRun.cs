@@ -122,10 +122,10 @@ namespace ProgrammingBlock
         /// </summary>
         private void checkResize()
         {
-            Vector2 v2 = GetComponent<RectTransform>().rect.size;
-            if (lastRTFSize != v2)
+            Vector2 curRTFSize = GetComponent<RectTransform>().rect.size;
+            if (lastRTFSize != curRTFSize)
             {
-                lastRTFSize = v2;
+                lastRTFSize = curRTFSize;
                 eventResize();
             }
         }
