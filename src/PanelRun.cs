@@ -122,11 +122,10 @@ namespace ProgrammingBlock
         /// </summary>
         private void checkResize()
         {
-            RectTransform rtfThis = GetComponent<RectTransform>();
-            Vector2 v2 = rtfThis.rect.size;
-            if (lastRTFSize != v2)
+            Vector2 curRTFSize = GetComponent<RectTransform>().rect.size;
+            if (lastRTFSize != curRTFSize)
             {
-                lastRTFSize = v2;
+                lastRTFSize = curRTFSize;
                 eventResize();
             }
         }
@@ -136,7 +135,7 @@ namespace ProgrammingBlock
             if (CommonSub.getScreenOrientation() == ENScreenOrientation.landscape)
             {
                 // 横画面
-                if (Settings.userLevel == 1)
+                if (Settings.userLevel == Settings.CUserLevel_Novice)
                 {
                     GridLayUtil.layoutItems(this, lay_l, lay_nl_Items);
                 }
@@ -155,7 +154,7 @@ namespace ProgrammingBlock
             else
             {
                 // 縦画面
-                if (Settings.userLevel == 1)
+                if (Settings.userLevel == Settings.CUserLevel_Novice)
                 {
                     GridLayUtil.layoutItems(this, lay_p, lay_np_Items);
                 }

@@ -101,7 +101,7 @@ namespace ProgrammingBlock
 
         public void changeUserLevel()
         {
-            bool flgAdvanced = (Settings.userLevel == 2);
+            bool flgAdvanced = (Settings.userLevel == Settings.CUserLevel_Advanced);
 
             // 上級者を覗いて、停止と自動動作を隠す
             CommonUnity.setCompActive(pnlRowRunPause, flgAdvanced);
@@ -150,7 +150,7 @@ namespace ProgrammingBlock
 
             if (main.getListBlkUserMng().chkExistToioMattBlock())
             {
-                if (Settings.curToioMattID == -1)
+                if (Settings.curToioMattID == ToioMatt.CToioMattID_NotSet)
                 {
                     CommonBlk.subMessage("R1017_ToioMattNotSet");
                     return;
@@ -236,13 +236,13 @@ namespace ProgrammingBlock
                 {
                     if (getViewUpdate() == false)
                     {
-                        float mills = Time.realtimeSinceStartup;
+                        float timeBatchStart = Time.realtimeSinceStartup;
 
                         // Runs blocks back to back for at most about 20 ms of real time or 100000
                         // steps per frame, then yields so the UI still responds and a pause or
                         // stop request can be seen.
                         for (int cntAllLoop = 0;
-                            (Time.realtimeSinceStartup - mills < 0.02f)
+                            (Time.realtimeSinceStartup - timeBatchStart < 0.02f)
                             && (cntAllLoop < 100000)
                             && (this.getRunningStatus() == ENRunningStatus.running);
                             cntAllLoop++)
@@ -801,8 +801,7 @@ namespace ProgrammingBlock
 
         public bool checkArrowPressed(ENArrowKeyboardKey key)
         {
-            var keyboard = main.pnlArrowKeyboard;
-            return keyboard.checkArrowPressed(key);
+            return main.pnlArrowKeyboard.checkArrowPressed(key);
         }
 
         // ---------- 画面反映・ビューのアップデート
@@ -957,8 +956,7 @@ namespace ProgrammingBlock
         /// </summary>
         public CLVar getReg(int varIndex)
         {
-            CLVar var = new CLVar(regs[varIndex]);
-            return var;
+            return new CLVar(regs[varIndex]);
         }
 
         public void calcAdd(int varIndex, CLVar var1, CLVar var2)
@@ -1129,7 +1127,7 @@ namespace ProgrammingBlock
             }
 
             randVal = random.Next(minVal, maxVal + 1);
-            setReg(varIndex, new CLVar((long)randVal));
+            setReg(varIndex, new CLVar(randVal));
         }
 
         // ----------- TTL
@@ -1225,9 +1223,7 @@ namespace ProgrammingBlock
         /// </summary>
         private double convAngleRad(double dblAngle)
         {
-            double dblRad = (90.0 - dblAngle) * Math.PI / 180.0;
-
-            return dblRad;
+            return (90.0 - dblAngle) * Math.PI / 180.0;
         }
 
 
@@ -1331,18 +1327,18 @@ namespace ProgrammingBlock
         public void setToioMattMove(CLVar var)
         {
             ToioMain.CLToioPosAngle posAngle = main.toioMain.getToioPosAngle();
-            Point curPosReal = posAngle.getPosVirtual();
-            int curAngleReal = posAngle.getAngleVirtual();
+            Point curPosVirtual = posAngle.getPosVirtual();
+            int curAngleVirtual = posAngle.getAngleVirtual();
 
 
-            Point newPosReal;
-            newPosReal = default(Point);
-            double dblAngle = convAngleRad(curAngleReal);
-            newPosReal.X = (int)(curPosReal.X + Math.Cos(dblAngle) * var.ToDouble());
-            newPosReal.Y = (int)(curPosReal.Y + Math.Sin(dblAngle) * var.ToDouble());
+            Point newPosVirtual;
+            newPosVirtual = default(Point);
+            double dblAngle = convAngleRad(curAngleVirtual);
+            newPosVirtual.X = (int)(curPosVirtual.X + Math.Cos(dblAngle) * var.ToDouble());
+            newPosVirtual.Y = (int)(curPosVirtual.Y + Math.Sin(dblAngle) * var.ToDouble());
 
-            Point posVirtual = main.toioMain.toioMattList.convMattCoordVirtualToReal(newPosReal);
-            main.toioMain.moveToioMattTo(posVirtual.X, posVirtual.Y, 0, ENToioMattMoveAngleType.same, ENToioMattMoveRotateType.rotatingMove);
+            Point newPosReal = main.toioMain.toioMattList.convMattCoordVirtualToReal(newPosVirtual);
+            main.toioMain.moveToioMattTo(newPosReal.X, newPosReal.Y, 0, ENToioMattMoveAngleType.same, ENToioMattMoveRotateType.rotatingMove);
         }
         public bool checkToioMattMoveEnd()
         {
@@ -1407,10 +1403,10 @@ namespace ProgrammingBlock
             {
                 playingSoundId = soundId;
                 int oct = soundId / 12;
-                int num = soundId % 12;
+                int noteInOctave = soundId % 12;
 
                 AudioClip clip = CommonSub.loadResourceAudio("Audio/octave/" + (oct * 12 + 9).ToString());
-                src.pitch = (float)Math.Pow(2.0, (num - 9.0) / 12.0);
+                src.pitch = (float)Math.Pow(2.0, (noteInOctave - 9.0) / 12.0);
                 src.clip = clip;
             }
             src.mute = false;
@@ -1582,15 +1578,15 @@ namespace ProgrammingBlock
         {
             // value=6以下は、そのまま runWait に
             // value=7以上は、value * (value - 6) に
-            float tmp = sldRunSpeed.value;
+            float sliderValue = sldRunSpeed.value;
 
-            if (tmp > 6)
+            if (sliderValue > 6)
             {
-                Settings.runWait = tmp * (tmp - 6);
+                Settings.runWait = sliderValue * (sliderValue - 6);
             }
             else
             {
-                Settings.runWait = tmp;
+                Settings.runWait = sliderValue;
             }
         }
 
@@ -1650,7 +1646,7 @@ namespace ProgrammingBlock
 
             public int count
             {
-                get { return 20; }
+                get { return Settings.CNumRegMax; }
             }
 
             public CLVar this[int i]

@@ -244,12 +244,12 @@ namespace ProgrammingBlock
         public bool getMotionCollisionStatus()
         {
             // toioからセンサデータを受信
-            bool flg = cube.isCollisionDetected;
+            bool flgCollision = cube.isCollisionDetected;
             // Requests a fresh sensor reading after the flag is read, so the value returned is the
             // last one received, not the newly requested one.
             cube.RequestSensor(Cube.ORDER_TYPE.Strong);
 
-            return flg;
+            return flgCollision;
         }
 
         /// <summary>
@@ -431,12 +431,12 @@ namespace ProgrammingBlock
                 case ToioMatt.CToioMattID_Picotons_Autoplay:
                 case ToioMatt.CToioMattID_Gezenroid:
                     mat.matType = Mat.MatType.Custom;
-                    ToioMatt stage = main.toioMain.toioMattList.getMattByID( Settings.curToioMattID );
-                    mat.xMin = stage.left;
-                    mat.xMax = stage.right;
+                    ToioMatt matt = main.toioMain.toioMattList.getMattByID( Settings.curToioMattID );
+                    mat.xMin = matt.left;
+                    mat.xMax = matt.right;
                     // Matt top maps to yMin and bottom to yMax because matt Y grows downward.
-                    mat.yMin = stage.top;
-                    mat.yMax = stage.bottom;
+                    mat.yMin = matt.top;
+                    mat.yMax = matt.bottom;
                     break;
 
                 default:
@@ -609,8 +609,7 @@ namespace ProgrammingBlock
             }
 
             var connecter = new CubeConnecter(ConnectType.Auto);
-            var task = connecter.Connect(peripheral);
-            var connected = await task;
+            var connected = await connecter.Connect(peripheral);
             // A cancel or timeout during the connect step releases the late cube instead of keeping it.
             if (toioConnectStatus != ENToioConnectStatus.connecting)
             {
