@@ -97,7 +97,7 @@ namespace ProgrammingBlock
             programHeader = listMng.getProgramHeader();
 
             // Fixed at 20 entries; CopyTo throws if getRegCmts returns more than 20.
-            regCmts = new string[20];
+            regCmts = new string[Settings.CNumRegMax];
             listMng.getRegCmts().CopyTo(regCmts, 0);
         }
     }

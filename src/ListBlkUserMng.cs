@@ -21,7 +21,7 @@ namespace ProgrammingBlock
         /// One memo slot per register; the size fixes the maximum register count that memos can
         /// cover, and loading grows the current count to 20 when a higher index appears.
         /// </summary>
-        private string[] regCmts = new string[20];
+        private string[] regCmts = new string[Settings.CNumRegMax];
         /// <summary>
         /// Next numeric suffix for P or C IDs; programs and commons share one counter, so P1 and C1
         /// never both come from newID.
@@ -341,7 +341,7 @@ namespace ProgrammingBlock
                                     // register count to 20 before storing it.
                                     if (ix >= Settings.numRegCur)
                                     {
-                                        main.runMain.setNumRegCur(20, false);
+                                        main.runMain.setNumRegCur(Settings.CNumRegMax, false);
                                     }
                                     setRegCmt(ix, reader.Value);
                                 }
