@@ -176,7 +176,7 @@ namespace ProgrammingBlock
         {
             // Minus 1 keeps exact multiples in the lower part: 4000 maps to part 0 and 4001 to
             // part 1.
-            return (vtNum_Cumulative - 1) / 4000;
+            return (vtNum_Cumulative - 1) / Settings.CCanvDrawPart_VTNum;
         }
     }
 }
