@@ -105,7 +105,7 @@ namespace ProgrammingBlock {
 			Vector2 endPos = main.pnlDrawAreaMain.convDrawPos(shape.p2);
 			// The width is given in drawing units and converted to pixels, with a minimum of 1
 			// pixel so that thin lines stay visible.
-			float lineWidth = Mathf.Max((float)main.pnlDrawAreaMain.convDrawLen(shape.lineWidth), 1);		//線は最低でも1ピクセルは幅を持つ
+			float lineWidth = Mathf.Max(main.pnlDrawAreaMain.convDrawLen(shape.lineWidth), 1);		//線は最低でも1ピクセルは幅を持つ
 			CommonUnity.drawCommonLine(vh, startPos, endPos, lineWidth, shape.color);
 		}
 
@@ -159,7 +159,7 @@ namespace ProgrammingBlock {
 		/// <param name="lineWidth">線幅</param>
 		/// <param name="color">色</param>
 		public void drawShapeRectLines(VertexHelper vh, Vector2[] v, double lineWidth, Color color) {
-			float width = Mathf.Max((float)main.pnlDrawAreaMain.convDrawLen(lineWidth), 1);		//線は最低でも1ピクセルは幅を持つ
+			float width = Mathf.Max(main.pnlDrawAreaMain.convDrawLen(lineWidth), 1);		//線は最低でも1ピクセルは幅を持つ
 			CommonUnity.drawCommonLine(vh, v[0], v[1], width, color);
 			CommonUnity.drawCommonLine(vh, v[1], v[2], width, color);
 			CommonUnity.drawCommonLine(vh, v[2], v[3], width, color);
@@ -247,7 +247,7 @@ namespace ProgrammingBlock {
 		/// <param name="lineWidth">線幅</param>
 		/// <param name="color">色</param>
 		public void drawShapeEllipseLines(VertexHelper vh, Vector2[] v, double lineWidth, Color color) {
-			float width = Mathf.Max((float)main.pnlDrawAreaMain.convDrawLen(lineWidth), 1);		//線は最低でも1ピクセルは幅を持つ
+			float width = Mathf.Max(main.pnlDrawAreaMain.convDrawLen(lineWidth), 1);		//線は最低でも1ピクセルは幅を持つ
 			for (int i = 0; i < 30; i++) {
 				// The last segment closes the outline back to the first point.
 				if (i == 29) {
