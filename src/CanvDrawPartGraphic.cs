@@ -201,11 +201,11 @@ namespace ProgrammingBlock {
 
 			// The outline has 30 points, 12 degrees apart; every loop below depends on this count
 			// of 30.
-			const double diff = 2.0 * System.Math.PI / 30.0;	//弧度の間隔
+			const double diff = 2.0 * System.Math.PI / Settings.CCanvDrawPart_EllipseNum;	//弧度の間隔
 
 			//円周を30分割した地点の位置を求める
-			STPointD[] svPoint = new STPointD[30];
-			for (int i = 0; i < 30; i++) {
+			STPointD[] svPoint = new STPointD[Settings.CCanvDrawPart_EllipseNum];
+			for (int i = 0; i < Settings.CCanvDrawPart_EllipseNum; i++) {
 				double deg = diff * i;
 				// Sin for x and cos for y start the points at the top of the ellipse and go
 				// clockwise.
@@ -220,8 +220,8 @@ namespace ProgrammingBlock {
 			double costh = System.Math.Cos(th);
 
 			//回転させたうえでの座標を求める
-			Vector2[] v = new Vector2[30];
-			for (int i = 0; i < 30; i++) {
+			Vector2[] v = new Vector2[Settings.CCanvDrawPart_EllipseNum];
+			for (int i = 0; i < Settings.CCanvDrawPart_EllipseNum; i++) {
 				double dxs = svPoint[i].X * sinth;
 				double dys = svPoint[i].Y * sinth;
 				double dxc = svPoint[i].X * costh;
@@ -248,9 +248,9 @@ namespace ProgrammingBlock {
 		/// <param name="color">色</param>
 		public void drawShapeEllipseLines(VertexHelper vh, Vector2[] v, double lineWidth, Color color) {
 			float width = Mathf.Max(main.pnlDrawAreaMain.convDrawLen(lineWidth), 1);		//線は最低でも1ピクセルは幅を持つ
-			for (int i = 0; i < 30; i++) {
+			for (int i = 0; i < Settings.CCanvDrawPart_EllipseNum; i++) {
 				// The last segment closes the outline back to the first point.
-				if (i == 29) {
+				if (i == Settings.CCanvDrawPart_EllipseNum - 1) {
 					CommonUnity.drawCommonLine(vh, v[i], v[0], width, color);
 				} else {
 					CommonUnity.drawCommonLine(vh, v[i], v[i + 1], width, color);
@@ -273,11 +273,11 @@ namespace ProgrammingBlock {
 			// to it even when other shapes already have vertices in vh.
 			int pNo = vh.currentVertCount;
 			vh.AddVert(verCenter);
-			for (int i = 0; i < 30; i++) {
+			for (int i = 0; i < Settings.CCanvDrawPart_EllipseNum; i++) {
 				UIVertex[] vertex = { UIVertex.simpleVert, UIVertex.simpleVert };
 				vertex[0].color = color;
 				vertex[1].color = color;
-				if (i == 29) {
+				if (i == Settings.CCanvDrawPart_EllipseNum - 1) {
 					vertex[0].position = v[i];
 					vertex[1].position = v[0];
 				} else {
