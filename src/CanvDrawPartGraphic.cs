@@ -211,8 +211,7 @@ namespace ProgrammingBlock {
 				// clockwise.
 				double dx = hw * System.Math.Sin(deg);
 				double dy = hh * System.Math.Cos(deg);
-				STPointD p1 = new STPointD(dx, dy);
-				svPoint[i] = p1;
+				svPoint[i] = new STPointD(dx, dy);
 			}
 
 			//回転行列を演算する
