@@ -206,11 +206,11 @@ namespace ProgrammingBlock {
 			//円周を30分割した地点の位置を求める
 			STPointD[] svPoint = new STPointD[Settings.CCanvDrawPart_EllipseNum];
 			for (int i = 0; i < Settings.CCanvDrawPart_EllipseNum; i++) {
-				double deg = diff * i;
+				double radian = diff * i;
 				// Sin for x and cos for y start the points at the top of the ellipse and go
 				// clockwise.
-				double dx = hw * System.Math.Sin(deg);
-				double dy = hh * System.Math.Cos(deg);
+				double dx = hw * System.Math.Sin(radian);
+				double dy = hh * System.Math.Cos(radian);
 				svPoint[i] = new STPointD(dx, dy);
 			}
 
