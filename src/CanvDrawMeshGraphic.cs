@@ -168,10 +168,9 @@ namespace ProgrammingBlock {
 				return;
 			}
 
-			// The names are swapped compared with the colours: the axis at zero is black and the
-			// other grid lines are light grey.
-			Color32 colorWhite = new Color32(0, 0, 0, 255);
-			Color32 colorBlack = new Color32(211, 211, 211, 255);
+			// The axis at zero is black and the other grid lines are light grey.
+			Color32 colorAxis = new Color32(0, 0, 0, 255);
+			Color32 colorGrid = new Color32(211, 211, 211, 255);
 
 			foreach (double axisValueX in listAxisValueX) {
 				STPointD bottomPos = new STPointD(axisValueX, 0.0);
@@ -181,7 +180,7 @@ namespace ProgrammingBlock {
 
 				// Both branches of the width choice give 1, so only the colour marks the zero
 				// axis.
-				CommonUnity.drawCommonLine(vh, startPos, endPos, axisValueX == 0.0 ? 1.0f : 1.0f, axisValueX == 0.0 ? colorWhite : colorBlack);
+				CommonUnity.drawCommonLine(vh, startPos, endPos, axisValueX == 0.0 ? 1.0f : 1.0f, axisValueX == 0.0 ? colorAxis : colorGrid);
 			}
 
 			foreach (double axisValueY in listAxisValueY) {
@@ -190,7 +189,7 @@ namespace ProgrammingBlock {
 				Vector2 startPos = new Vector2(-canvDrawMeshSize.x / 2.0f, decidedPos.y);
 				Vector2 endPos = new Vector2(canvDrawMeshSize.x / 2.0f, decidedPos.y);
 
-				CommonUnity.drawCommonLine(vh, startPos, endPos, axisValueY == 0.0 ? 1.0f : 1.0f, axisValueY == 0.0 ? colorWhite : colorBlack);
+				CommonUnity.drawCommonLine(vh, startPos, endPos, axisValueY == 0.0 ? 1.0f : 1.0f, axisValueY == 0.0 ? colorAxis : colorGrid);
 				
 			}
 		}
