@@ -381,12 +381,12 @@ namespace ProgrammingBlock
             double actualWorldMeshHeight = convDrawLenReverse(drawMeshHeight);
 
             int[] standardSize = { 100, 50, 30, 25, 20, 10 };
-            // tmpLen is the number of integer digits; scaling by 10^(2-tmpLen) brings the value
+            // numDigits is the number of integer digits; scaling by 10^(2-numDigits) brings the value
             // into [10, 100) for the table lookup.
-            int tmpLen = (int)Math.Floor(Math.Log10(actualWorldMeshHeight)) + 1;
-            // Example: 374 has tmpLen 3, scaled to 37.4, falls between 50 and 30, is not above 40
+            int numDigits = (int)Math.Floor(Math.Log10(actualWorldMeshHeight)) + 1;
+            // Example: 374 has numDigits 3, scaled to 37.4, falls between 50 and 30, is not above 40
             // so becomes 30, then scaled back to 300.
-            actualWorldMeshHeight *= Math.Pow(10, 2 - tmpLen);
+            actualWorldMeshHeight *= Math.Pow(10, 2 - numDigits);
 
             for (int index = 0; index < standardSize.Length - 1; index++)
             {
@@ -408,7 +408,7 @@ namespace ProgrammingBlock
                     subMessage("Somthing Wrong ?  " + MethodBase.GetCurrentMethod().ReflectedType.Name + " " + MethodBase.GetCurrentMethod().Name);
                 }
             }
-            actualWorldMeshHeight /= Math.Pow(10, 2 - tmpLen);
+            actualWorldMeshHeight /= Math.Pow(10, 2 - numDigits);
             return actualWorldMeshHeight;
         }
 
