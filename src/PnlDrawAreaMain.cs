@@ -327,13 +327,13 @@ namespace ProgrammingBlock
         //point(cd)	→ rectangle(cd)
         private Rectangle convDrawPosRect(STPointD p1, STPointD P2)
         {
-            Vector2 tmpP1 = convDrawPos(p1);
-            Vector2 tmpP2 = convDrawPos(P2);
+            Vector2 drawP1 = convDrawPos(p1);
+            Vector2 drawP2 = convDrawPos(P2);
             // Width is P1.x - P2.x and the rectangle starts at P2.x, so P2 is taken as the left
             // corner.
-            int width = (int)(tmpP1.x - tmpP2.x);
-            int height = (int)(tmpP2.y - tmpP1.y);
-            return new Rectangle((int)tmpP2.x, (int)tmpP1.y, width, height);
+            int width = (int)(drawP1.x - drawP2.x);
+            int height = (int)(drawP2.y - drawP1.y);
+            return new Rectangle((int)drawP2.x, (int)drawP1.y, width, height);
         }
 
         /// <summary>
