@@ -182,7 +182,7 @@ namespace ProgrammingBlock
                 {
                     if (blk.GetType() == typeof(BlkUser))
                     {
-                        if (((BlkUser)blk).getBlkUserMng() == this)  // このユーザーブロックを呼ぶブロック
+                        if (blk.getBlkUserMng() == this)  // このユーザーブロックを呼ぶブロック
                         {
                             blk.lblTitle.GetComponent<Text>().text = getBlkUserTitle();
                         }
@@ -195,7 +195,7 @@ namespace ProgrammingBlock
             {
                 if (blk.GetType() == typeof(BlkUser))
                 {
-                    if (((BlkUser)blk).getBlkUserMng() == this)  // このユーザーブロックを呼ぶブロック
+                    if (blk.getBlkUserMng() == this)  // このユーザーブロックを呼ぶブロック
                     {
                         blk.lblTitle.GetComponent<Text>().text = getBlkUserTitle();
                     }
@@ -268,7 +268,7 @@ namespace ProgrammingBlock
                     {
                         if (blk.GetType() == typeof(BlkUser))
                         {
-                            if (((BlkUser)blk).getBlkUserMng() == this)  // このユーザーブロックを呼ぶブロック
+                            if (blk.getBlkUserMng() == this)  // このユーザーブロックを呼ぶブロック
                             {
                                 return true;
                             }
