@@ -132,9 +132,7 @@ namespace ProgrammingBlock
                 }
             }
             // Width and height count cells inclusively; blocks at X 2 and 4 give width 3.
-            Rectangle rect = new Rectangle(from.X, from.Y, to.X - from.X + 1, to.Y - from.Y + 1);
-
-            return rect;
+            return new Rectangle(from.X, from.Y, to.X - from.X + 1, to.Y - from.Y + 1);
         }
 
         /// <summary>
