@@ -23,25 +23,25 @@ namespace ProgrammingBlock
 		/// </summary>
 		STGridRowLayDef[] lay_nl = new STGridRowLayDef[] {
 			new STGridRowLayDef(ENGridLayPattern.ratio, 0.4f),
-			new STGridRowLayDef(ENGridLayPattern.ratio, (float)0.0f),       // 隙間
+			new STGridRowLayDef(ENGridLayPattern.ratio, 0.0f),       // 隙間
             new STGridRowLayDef(ENGridLayPattern.ratio, 0.6f)
 		};
 
 		STGridRowLayDef[] lay_al = new STGridRowLayDef[] {
 			new STGridRowLayDef(ENGridLayPattern.ratio, 0.4f),
-			new STGridRowLayDef(ENGridLayPattern.ratio, (float)0.15f),      // 隙間
+			new STGridRowLayDef(ENGridLayPattern.ratio, 0.15f),      // 隙間
             new STGridRowLayDef(ENGridLayPattern.ratio, 0.45f)
 		};
 
 		STGridRowLayDef[] lay_np = new STGridRowLayDef[] {
 			new STGridRowLayDef(ENGridLayPattern.ratio, 0.5f),
-			new STGridRowLayDef(ENGridLayPattern.ratio, (float)0.0f),       // 隙間
+			new STGridRowLayDef(ENGridLayPattern.ratio, 0.0f),       // 隙間
             new STGridRowLayDef(ENGridLayPattern.ratio, 0.5f)
 		};
 
 		STGridRowLayDef[] lay_ap = new STGridRowLayDef[] {
 			new STGridRowLayDef(ENGridLayPattern.ratio, 0.4f),
-			new STGridRowLayDef(ENGridLayPattern.ratio, (float)0.2f),       // 隙間
+			new STGridRowLayDef(ENGridLayPattern.ratio, 0.2f),       // 隙間
             new STGridRowLayDef(ENGridLayPattern.ratio, 0.4f)
 		};
 
