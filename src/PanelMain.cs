@@ -92,7 +92,7 @@ namespace ProgrammingBlock
 
 		public void eventResize()
 		{
-			if (Settings.userLevel == 1) { // 低学年
+			if (Settings.userLevel == Settings.CUserLevel_Novice) { // 低学年
 				if (CommonSub.getScreenOrientation() == ENScreenOrientation.landscape) {
 					GridLayUtil.layoutItems(this, lay_nl, lay_Items); // パネルのレイアウト
 				} else {

@@ -151,7 +151,7 @@ namespace ProgrammingBlock
         {
             int userLevel = Settings.userLevel;
 
-            if (userLevel == 1)
+            if (userLevel == Settings.CUserLevel_Novice)
             {
                 if (CommonSub.getScreenOrientation() == ENScreenOrientation.landscape)
                 {
