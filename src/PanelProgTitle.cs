@@ -135,10 +135,10 @@ namespace ProgrammingBlock
         private void checkResize()
         {
             RectTransform rtfCanvas = GetComponent<RectTransform>();
-            Vector2 v2 = rtfCanvas.rect.size;
-            if (lastRTFSize != v2)
+            Vector2 size = rtfCanvas.rect.size;
+            if (lastRTFSize != size)
             {
-                lastRTFSize = v2;
+                lastRTFSize = size;
                 eventResize();
             }
         }
