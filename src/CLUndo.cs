@@ -459,8 +459,8 @@ namespace ProgrammingBlock
         /// </summary>
         public bool chkCanRedo()
         {
-            int val = curUndoPos + 1;
-            if (this.Count > 0 && val < this.Count)
+            int redoPos = curUndoPos + 1;
+            if (this.Count > 0 && redoPos < this.Count)
             {
                 return true;
             }
