@@ -165,15 +165,15 @@ public static class GridLayUtil {
             // アイテムの相対サイズのサマリが親アイテムの幅を下回った場合
             if (dif > 0f) {
             	// 展開するアイテムの幅の総和を求める
-                float rt=0;
+                float sumExpand=0;
                 for(int j = 0; j < items.Length; j++) {
                     if ((items[j].row==i) && (items[j].pattern == ENGridLayItemPattern.ratioExpand)) {
-                        rt += calcSize[j].x;
+                        sumExpand += calcSize[j].x;
                     }
                 }		
                 for(int j = 0; j < items.Length; j++) {
-                    if ((items[j].row==i) && (items[j].pattern == ENGridLayItemPattern.ratioExpand) && (rt != 0f)) {
-                        calcSize[j].x = calcSize[j].x + dif * (calcSize[j].x / rt);
+                    if ((items[j].row==i) && (items[j].pattern == ENGridLayItemPattern.ratioExpand) && (sumExpand != 0f)) {
+                        calcSize[j].x = calcSize[j].x + dif * (calcSize[j].x / sumExpand);
                     }
                 }
             } 
