@@ -107,8 +107,8 @@ public static class GridLayUtil {
         // weights 1 and 3 gives heights 25 and 75. If no expand row exists, total is 0 and nothing
         // is assigned.
         if (sum < parentSize.y) {
-        	float n = parentSize.y - sum;
-        	if (n < 0) n = 0;
+        	float restHeight = parentSize.y - sum;
+        	if (restHeight < 0) restHeight = 0;
         	float total = 0f;
         	for(int i=0; i < cntDef; i++) {
         	    if (defs[i].pattern == ENGridLayPattern.ratioExpand) {
@@ -117,7 +117,7 @@ public static class GridLayUtil {
         	}
         	for(int i=0; i < cntDef; i++) {
         	    if (defs[i].pattern == ENGridLayPattern.ratioExpand) {
-        	        defSize[i] = n * defs[i].ratio / total;
+        	        defSize[i] = restHeight * defs[i].ratio / total;
         	    }
         	}
         }
