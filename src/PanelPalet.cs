@@ -188,8 +188,8 @@ namespace ProgrammingBlock
 
 		public float getScrollHeight()
 		{
-			RectTransform contRT = goViewport.GetComponent<RectTransform>();
-			return goContent.GetComponent<RectTransform>().rect.height - contRT.rect.height;
+			RectTransform rtfViewport = goViewport.GetComponent<RectTransform>();
+			return goContent.GetComponent<RectTransform>().rect.height - rtfViewport.rect.height;
 		}
 
 		public void closePalet()
