@@ -384,11 +384,11 @@ namespace ProgrammingBlock
 			// パレット
 			List<GameObject> list = CommonUnity.getListGOChild(goContent, CPaletLabelPFName);
 
-			foreach (GameObject obj in list) {
+			foreach (GameObject goLabel in list) {
 				// A user-only clear picks the labels to remove by matching the user category text,
 				// so another category title that contains that text would also be removed.
-				if (!flgBlkUserOnly || obj.GetComponentInChildren<Text>().text.Contains(BlockCategoryUtil.getIDInfo(ENBlockCategory.user))) {
-					GameObject.Destroy(obj);
+				if (!flgBlkUserOnly || goLabel.GetComponentInChildren<Text>().text.Contains(BlockCategoryUtil.getIDInfo(ENBlockCategory.user))) {
+					GameObject.Destroy(goLabel);
 				}
 			}
 
