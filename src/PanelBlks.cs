@@ -62,8 +62,8 @@ namespace ProgrammingBlock
             // Mesh cells map to local positions with a 4-unit inset from the left and top, and Y
             // grows downward as negative. Example: if meshSize is (100,60), cell (2,3) maps to
             // (204,-184).
-            return new Vector2(meshPos.X * Settings.meshSize.x + 4,
-                meshPos.Y * (-Settings.meshSize.y) + (-4));
+            return new Vector2(meshPos.X * Settings.meshSize.x + Settings.CMeshLineWidth,
+                meshPos.Y * (-Settings.meshSize.y) + (-Settings.CMeshLineWidth));
         }
 
         public void resetScrollPanel()
@@ -119,7 +119,7 @@ namespace ProgrammingBlock
 
             // The content is sized to the whole grid plus the 4-unit inset used by
             // getBlkPosByMeshPos, so that the last row and column fit inside it.
-            Vector2 contentSize = new Vector2(meshNum.X * Settings.meshSize.x + 4, meshNum.Y * Settings.meshSize.y + 4);
+            Vector2 contentSize = new Vector2(meshNum.X * Settings.meshSize.x + Settings.CMeshLineWidth, meshNum.Y * Settings.meshSize.y + Settings.CMeshLineWidth);
             CommonUnity.setRTFSize(goContent.GetComponent<RectTransform>(), contentSize);
             panelBlksMesh.updateDraw();
         }

@@ -58,9 +58,9 @@ namespace ProgrammingBlock
 		{
 			// Cell coordinates grow downward, so y is negated. The 4-unit inset leaves room for
 			// the grid lines; a 40-unit cell at (1,2) begins at (44,-84) and spans 36 units.
-			Vector2 point1 = new Vector2(meshPos.X * Settings.meshSize.x + 4, -(meshPos.Y * Settings.meshSize.y + 4));
-			Vector2 point2 = new Vector2(point1.x, point1.y - (Settings.meshSize.y - 4));
-			Vector2 point3 = new Vector2(point1.x + (Settings.meshSize.x - 4), point1.y);
+			Vector2 point1 = new Vector2(meshPos.X * Settings.meshSize.x + Settings.CMeshLineWidth, -(meshPos.Y * Settings.meshSize.y + Settings.CMeshLineWidth));
+			Vector2 point2 = new Vector2(point1.x, point1.y - (Settings.meshSize.y - Settings.CMeshLineWidth));
+			Vector2 point3 = new Vector2(point1.x + (Settings.meshSize.x - Settings.CMeshLineWidth), point1.y);
 			Vector2 point4 = new Vector2(point3.x, point2.y);
 
 			// The vertices are listed around the edge of the quad (top-left, bottom-left,
