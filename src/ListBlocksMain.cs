@@ -217,7 +217,6 @@ namespace ProgrammingBlock {
             List<BlkBase> ret = new List<BlkBase>();
             foreach( BlkBase blk in this) {
                 RectTransform rtf = blk.GetComponent<RectTransform>();
-                var p = rtf.rect;
                 var pos = rtf.localPosition;
 
                 // The block's local position is its top-left corner, so the box runs right by the
