@@ -24,7 +24,6 @@ namespace ProgrammingBlock
         {
             GameObject goPanelBlks_src = main.panelProgram.gameObject;
             GameObject goNew = CommonUnity.createPrefab("PanelBlks", goPanelBlks_src.transform, null);
-            RectTransform rtfNew = goNew.GetComponent<RectTransform>();
             PanelBlks panelBlksNew = goNew.GetComponent<PanelBlks>();
             panelBlksNew.blkUserMng = mng;
 
@@ -734,8 +733,6 @@ namespace ProgrammingBlock
         /// </summary>
         private bool checkPosInsideAndNotBlocked(Vector2 worldPos, GameObject go, bool flgCheckOverBlk)
         {
-            RectTransform rtfViewport = goViewport.GetComponent<RectTransform>();
-
             // 表示位置内にあるかどうか
             if (!RectTransformUtility.RectangleContainsScreenPoint(
                 go.GetComponent<RectTransform>(), worldPos))
@@ -919,7 +916,6 @@ namespace ProgrammingBlock
 
         public void OnDrop(PointerEventData data)
         {
-            Vector2 TargetMCPosFLB = CommonBlk.convWorldPosToMCPosFLB(data.position);
             BlkBase blkDragging = data.pointerDrag.GetComponent<BlkBase>();
             if (blkDragging == null)
             {
