@@ -1187,8 +1187,8 @@ namespace ProgrammingBlock
             for (int ix = 0; ix < blksCopyPaste.Count; ix++)
             {
                 BlkBase oldBlk = blksCopyPaste[ix];
-                System.Drawing.Point mesh2 = oldBlk.getMeshPos() + (Size)adjPos;
-                BlkBase newBlk = listBlocksMain.addBlkCopy(oldBlk, mesh2);
+                System.Drawing.Point meshTo = oldBlk.getMeshPos() + (Size)adjPos;
+                BlkBase newBlk = listBlocksMain.addBlkCopy(oldBlk, meshTo);
                 blksCopied.Add(newBlk);
                 undo.addUnit(new CLUndoUnitBlkProc(main,
                     ENUndoBlkProcType.add, null, new CLDtsvBlkBase(newBlk)));
