@@ -460,10 +460,10 @@ namespace ProgrammingBlock
         {
             manageCanvDrawPart();
             // Only the newest part is redrawn, for adding a shape without repainting all of them.
-            int num = main.runMain.getListShapes().getCanvDrawPartNum();
-            if (num > 0)
+            int numPart = main.runMain.getListShapes().getCanvDrawPartNum();
+            if (numPart > 0)
             {
-                listPart[num - 1].redraw();
+                listPart[numPart - 1].redraw();
             }
         }
         public void redrawShapeAll()
