@@ -107,8 +107,8 @@ public static class GridLayUtil {
         // weights 1 and 3 gives heights 25 and 75. If no expand row exists, total is 0 and nothing
         // is assigned.
         if (sum < parentSize.y) {
-        	float n = parentSize.y - sum;
-        	if (n < 0) n = 0;
+        	float restHeight = parentSize.y - sum;
+        	if (restHeight < 0) restHeight = 0;
         	float total = 0f;
         	for(int i=0; i < cntDef; i++) {
         	    if (defs[i].pattern == ENGridLayPattern.ratioExpand) {
@@ -117,7 +117,7 @@ public static class GridLayUtil {
         	}
         	for(int i=0; i < cntDef; i++) {
         	    if (defs[i].pattern == ENGridLayPattern.ratioExpand) {
-        	        defSize[i] = n * defs[i].ratio / total;
+        	        defSize[i] = restHeight * defs[i].ratio / total;
         	    }
         	}
         }
@@ -165,15 +165,15 @@ public static class GridLayUtil {
             // アイテムの相対サイズのサマリが親アイテムの幅を下回った場合
             if (dif > 0f) {
             	// 展開するアイテムの幅の総和を求める
-                float rt=0;
+                float sumExpand=0;
                 for(int j = 0; j < items.Length; j++) {
                     if ((items[j].row==i) && (items[j].pattern == ENGridLayItemPattern.ratioExpand)) {
-                        rt += calcSize[j].x;
+                        sumExpand += calcSize[j].x;
                     }
                 }		
                 for(int j = 0; j < items.Length; j++) {
-                    if ((items[j].row==i) && (items[j].pattern == ENGridLayItemPattern.ratioExpand) && (rt != 0f)) {
-                        calcSize[j].x = calcSize[j].x + dif * (calcSize[j].x / rt);
+                    if ((items[j].row==i) && (items[j].pattern == ENGridLayItemPattern.ratioExpand) && (sumExpand != 0f)) {
+                        calcSize[j].x = calcSize[j].x + dif * (calcSize[j].x / sumExpand);
                     }
                 }
             } 

@@ -24,7 +24,6 @@ namespace ProgrammingBlock
         {
             GameObject goPanelBlks_src = main.panelProgram.gameObject;
             GameObject goNew = CommonUnity.createPrefab("PanelBlks", goPanelBlks_src.transform, null);
-            RectTransform rtfNew = goNew.GetComponent<RectTransform>();
             PanelBlks panelBlksNew = goNew.GetComponent<PanelBlks>();
             panelBlksNew.blkUserMng = mng;
 
@@ -62,8 +61,8 @@ namespace ProgrammingBlock
             // Mesh cells map to local positions with a 4-unit inset from the left and top, and Y
             // grows downward as negative. Example: if meshSize is (100,60), cell (2,3) maps to
             // (204,-184).
-            return new Vector2(meshPos.X * Settings.meshSize.x + 4,
-                meshPos.Y * (-Settings.meshSize.y) + (-4));
+            return new Vector2(meshPos.X * Settings.meshSize.x + Settings.CMeshLineWidth,
+                meshPos.Y * (-Settings.meshSize.y) + (-Settings.CMeshLineWidth));
         }
 
         public void resetScrollPanel()
@@ -119,7 +118,7 @@ namespace ProgrammingBlock
 
             // The content is sized to the whole grid plus the 4-unit inset used by
             // getBlkPosByMeshPos, so that the last row and column fit inside it.
-            Vector2 contentSize = new Vector2(meshNum.X * Settings.meshSize.x + 4, meshNum.Y * Settings.meshSize.y + 4);
+            Vector2 contentSize = new Vector2(meshNum.X * Settings.meshSize.x + Settings.CMeshLineWidth, meshNum.Y * Settings.meshSize.y + Settings.CMeshLineWidth);
             CommonUnity.setRTFSize(goContent.GetComponent<RectTransform>(), contentSize);
             panelBlksMesh.updateDraw();
         }
@@ -734,8 +733,6 @@ namespace ProgrammingBlock
         /// </summary>
         private bool checkPosInsideAndNotBlocked(Vector2 worldPos, GameObject go, bool flgCheckOverBlk)
         {
-            RectTransform rtfViewport = goViewport.GetComponent<RectTransform>();
-
             // 表示位置内にあるかどうか
             if (!RectTransformUtility.RectangleContainsScreenPoint(
                 go.GetComponent<RectTransform>(), worldPos))
@@ -919,7 +916,6 @@ namespace ProgrammingBlock
 
         public void OnDrop(PointerEventData data)
         {
-            Vector2 TargetMCPosFLB = CommonBlk.convWorldPosToMCPosFLB(data.position);
             BlkBase blkDragging = data.pointerDrag.GetComponent<BlkBase>();
             if (blkDragging == null)
             {
@@ -1191,8 +1187,8 @@ namespace ProgrammingBlock
             for (int ix = 0; ix < blksCopyPaste.Count; ix++)
             {
                 BlkBase oldBlk = blksCopyPaste[ix];
-                System.Drawing.Point mesh2 = oldBlk.getMeshPos() + (Size)adjPos;
-                BlkBase newBlk = listBlocksMain.addBlkCopy(oldBlk, mesh2);
+                System.Drawing.Point meshTo = oldBlk.getMeshPos() + (Size)adjPos;
+                BlkBase newBlk = listBlocksMain.addBlkCopy(oldBlk, meshTo);
                 blksCopied.Add(newBlk);
                 undo.addUnit(new CLUndoUnitBlkProc(main,
                     ENUndoBlkProcType.add, null, new CLDtsvBlkBase(newBlk)));

@@ -327,13 +327,13 @@ namespace ProgrammingBlock
         //point(cd)	→ rectangle(cd)
         private Rectangle convDrawPosRect(STPointD p1, STPointD P2)
         {
-            Vector2 tmpP1 = convDrawPos(p1);
-            Vector2 tmpP2 = convDrawPos(P2);
+            Vector2 drawP1 = convDrawPos(p1);
+            Vector2 drawP2 = convDrawPos(P2);
             // Width is P1.x - P2.x and the rectangle starts at P2.x, so P2 is taken as the left
             // corner.
-            int width = (int)(tmpP1.x - tmpP2.x);
-            int height = (int)(tmpP2.y - tmpP1.y);
-            return new Rectangle((int)tmpP2.x, (int)tmpP1.y, width, height);
+            int width = (int)(drawP1.x - drawP2.x);
+            int height = (int)(drawP2.y - drawP1.y);
+            return new Rectangle((int)drawP2.x, (int)drawP1.y, width, height);
         }
 
         /// <summary>
@@ -381,12 +381,12 @@ namespace ProgrammingBlock
             double actualWorldMeshHeight = convDrawLenReverse(drawMeshHeight);
 
             int[] standardSize = { 100, 50, 30, 25, 20, 10 };
-            // tmpLen is the number of integer digits; scaling by 10^(2-tmpLen) brings the value
+            // numDigits is the number of integer digits; scaling by 10^(2-numDigits) brings the value
             // into [10, 100) for the table lookup.
-            int tmpLen = (int)Math.Floor(Math.Log10(actualWorldMeshHeight)) + 1;
-            // Example: 374 has tmpLen 3, scaled to 37.4, falls between 50 and 30, is not above 40
+            int numDigits = (int)Math.Floor(Math.Log10(actualWorldMeshHeight)) + 1;
+            // Example: 374 has numDigits 3, scaled to 37.4, falls between 50 and 30, is not above 40
             // so becomes 30, then scaled back to 300.
-            actualWorldMeshHeight *= Math.Pow(10, 2 - tmpLen);
+            actualWorldMeshHeight *= Math.Pow(10, 2 - numDigits);
 
             for (int index = 0; index < standardSize.Length - 1; index++)
             {
@@ -408,7 +408,7 @@ namespace ProgrammingBlock
                     subMessage("Somthing Wrong ?  " + MethodBase.GetCurrentMethod().ReflectedType.Name + " " + MethodBase.GetCurrentMethod().Name);
                 }
             }
-            actualWorldMeshHeight /= Math.Pow(10, 2 - tmpLen);
+            actualWorldMeshHeight /= Math.Pow(10, 2 - numDigits);
             return actualWorldMeshHeight;
         }
 
@@ -460,10 +460,10 @@ namespace ProgrammingBlock
         {
             manageCanvDrawPart();
             // Only the newest part is redrawn, for adding a shape without repainting all of them.
-            int num = main.runMain.getListShapes().getCanvDrawPartNum();
-            if (num > 0)
+            int numPart = main.runMain.getListShapes().getCanvDrawPartNum();
+            if (numPart > 0)
             {
-                listPart[num - 1].redraw();
+                listPart[numPart - 1].redraw();
             }
         }
         public void redrawShapeAll()
