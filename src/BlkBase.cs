@@ -270,7 +270,7 @@ namespace ProgrammingBlock {
             } else {
                 // Grid blocks are 4 units smaller than a mesh cell, leaving a gap between
                 // neighbours. Example: mesh 75 gives 71.
-                return Settings.meshSize - new Vector2(4f, 4f);
+                return Settings.meshSize - new Vector2(Settings.CMeshLineWidth, Settings.CMeshLineWidth);
             }
         }
 
